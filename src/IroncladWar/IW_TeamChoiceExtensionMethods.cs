@@ -1,0 +1,19 @@
+using Impeller;
+
+namespace IroncladWar
+{
+	public static class IW_TeamChoiceExtensionMethods
+	{
+		public static TeamChoice Opposite(this TeamChoice value)
+		{
+			// Anything that is not Left maps to Left.
+			return value == TeamChoice.Left ? TeamChoice.Right : TeamChoice.Left;
+		}
+
+		public static Direction Facing(this TeamChoice value)
+		{
+			// Each team faces the other side: Left faces Right.
+			return value == TeamChoice.Left ? Direction.Right : Direction.Left;
+		}
+	}
+}
