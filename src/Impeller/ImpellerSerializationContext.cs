@@ -50,7 +50,7 @@ namespace Impeller
         {
             // Runs once before any static member is used, so every Clone and serialization sees
             // these surrogates.
-            Model = TypeModel.Create();
+            Model = RuntimeTypeModel.Create();
             AddTypeSurrogateToTypeModel<Vector2, Vector2Surrogate>();
             AddTypeSurrogateToTypeModel<Vector3, Vector3Surrogate>();
             AddTypeSurrogateToTypeModel<Vector4, Vector4Surrogate>();

@@ -119,6 +119,11 @@ namespace Impeller
 
         private readonly SegmentList.Segment[] segments;
 
+        public PathInterpolator(SegmentList segmentList)
+        {
+            segments = segmentList.Segments.ToArray();
+        }
+
         /// <summary>
         /// Interpolate the path
         /// </summary>

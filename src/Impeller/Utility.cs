@@ -5,7 +5,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Ironclad.Codegen;
 using IroncladWar;
 using PathologicalGames;
 
@@ -239,7 +238,7 @@ namespace Impeller
         /// <summary>
         /// For each element of the given collection, if that element is Nothing, ignore it. If that element is Just(T t), return t.
         /// </summary>
-        public static IEnumerable<IW_CardInstance> GetValuesFromMaybes<T>(this IEnumerable<Maybe<IW_CardInstance>> collection)
+        public static IEnumerable<IW_CardInstance> GetValuesFromMaybes(this IEnumerable<Maybe<IW_CardInstance>> collection)
         {
             foreach (var maybeT in collection)
             {
@@ -248,7 +247,7 @@ namespace Impeller
             }
         }
 
-         public static IEnumerable<IW_ICardInstance> GetValuesFromMaybes<T>(this IEnumerable<Maybe<IW_ICardInstance>> collection)
+         public static IEnumerable<IW_ICardInstance> GetValuesFromMaybes(this IEnumerable<Maybe<IW_ICardInstance>> collection)
          {
              foreach (var maybeT in collection)
              {
@@ -258,7 +257,7 @@ namespace Impeller
          }
 
 
-         public static IEnumerable<IW_Entity> GetValuesFromMaybes<T>(this IEnumerable<Maybe<IW_Entity>> collection)
+         public static IEnumerable<IW_Entity> GetValuesFromMaybes(this IEnumerable<Maybe<IW_Entity>> collection)
          {
              foreach (var maybeT in collection)
              {
@@ -267,7 +266,7 @@ namespace Impeller
              }
          }
 
-         public static IEnumerable<SteamID> GetValuesFromMaybes<T>(this IEnumerable<Maybe<SteamID>> collection)
+         public static IEnumerable<SteamID> GetValuesFromMaybes(this IEnumerable<Maybe<SteamID>> collection)
          {
              foreach (var maybeT in collection)
              {
@@ -411,7 +410,7 @@ namespace Impeller
             { }
         }
 
-        public static string MakeFilename( string name )
+        public static string MakeFilename( this string name )
         {
             char[] illegalChars = new char[] { ':', '*', '?', '<', '>', '|', '/', '\\', '\t', '\v', '\r', '\n' };
 
@@ -454,7 +453,7 @@ namespace Impeller
 			return valuesArray;
 		}
 
-        public static void SwitchOnType< T >( object value, Action< T > action )
+        public static void SwitchOnType< T >( this object value, Action< T > action )
             where T : class
         {
             var t = value as T;
@@ -483,7 +482,7 @@ namespace Impeller
             return result;
         }
 
-        public static bool ArrayContentsEqual<T>( T[] first, T[] second )
+        public static bool ArrayContentsEqual<T>( this T[] first, T[] second )
         {
             if ( first.Length != second.Length )
                 return false;
@@ -500,7 +499,7 @@ namespace Impeller
             return true;
         }
 
-        public static HashSet<T> IntersectAll< T >( IEnumerable< IEnumerable< T > > sequences )
+        public static HashSet<T> IntersectAll< T >( this IEnumerable< IEnumerable< T > > sequences )
         {
             // No sequences gives an empty set, not a universal one. The first sequence is read
             // twice, via FirstOrNothing and Skip.
@@ -547,7 +546,7 @@ namespace Impeller
             return result;
         }
 
-        public static T[] MakeArrayWithRepeats< T >( params Tuple< int, T >[] countsAndValues )
+        public static T[] MakeArrayWithRepeats< T >( this Tuple< int, T >[] countsAndValues )
         {
             var result = new List<T>();
 
@@ -806,7 +805,7 @@ namespace Impeller
             }
         }
         
-        public static Transform Spawn( string poolName, Transform prefab, Transform parent = null )
+        public static Transform Spawn( this string poolName, Transform prefab, Transform parent = null )
         {
             // With a parent, the prefab's local position, rotation and scale are copied after
             // reparenting, so the instance sits where the prefab would under that parent. Without
@@ -824,7 +823,7 @@ namespace Impeller
             return trans;
         }
         
-        public static void Despawn( string poolName, Transform trans )
+        public static void Despawn( this string poolName, Transform trans )
         {
             var pool = PoolManager.Pools[ poolName ];
             // Transforms the pool did not spawn are left alone, so this can be called on anything.
@@ -834,7 +833,7 @@ namespace Impeller
             }
         }
 
-        public static void DespawnChildren( string poolName, Transform parent )
+        public static void DespawnChildren( this string poolName, Transform parent )
         {
             var pool = PoolManager.Pools[ poolName ];
             // Walks children from the last index down because despawning moves a child under the
@@ -849,7 +848,7 @@ namespace Impeller
             }
         }
         
-        public static void DestroyChildTransform( Transform parent )
+        public static void DestroyChildTransform( this Transform parent )
         {
             for ( int i = parent.childCount - 1; i >= 0; --i )
                 UnityEngine.Object.Destroy( parent.GetChild( i ).gameObject );
@@ -928,7 +927,7 @@ namespace Impeller
 			}).setUseEstimatedTime(true);
 		}
 
-		public static LTDescr ShowDialog(GameObject dialog)
+		public static LTDescr ShowDialog(this GameObject dialog)
 		{
 			// Starts from the minimum scale so the dialog grows from nearly nothing, even if it
 			// was left open or half-scaled.
@@ -938,13 +937,13 @@ namespace Impeller
 				.setEase(IW_Creator.Instance().GlobalConfig.DialogTwnInType);
 		}
 
-		public static LTDescr HideDialog(GameObject dialog)
+		public static LTDescr HideDialog(this GameObject dialog)
 		{
 			return LeanTween.scale( dialog, IW_GameConstants._minVec3, IW_Creator.Instance().GlobalConfig.DialogTwnOutTime)
 				.setEase(IW_Creator.Instance().GlobalConfig.DialogTwnOutType);
 		}
 
-        public static float MakeSizePerfect(Transform target, Transform source, UIGrid grid, float scrollViewWidth, int column)
+        public static float MakeSizePerfect(this Transform target, Transform source, UIGrid grid, float scrollViewWidth, int column)
         {
             // Cells fill the scroll view width evenly. A width of 600 with 3 columns gives
             // 200-unit cells, and a 100-wide source widget then gives a ratio of 2. Cell height

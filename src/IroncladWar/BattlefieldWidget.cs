@@ -8,6 +8,7 @@ using ProtoBuf;
 using UnityEngine;
 using Utility = Impeller.Utility;
 using Vector2 = Impeller.Vector2;
+using Vector3 = UnityEngine.Vector3;
 
 namespace IroncladWar
 {

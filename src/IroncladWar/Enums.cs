@@ -244,7 +244,8 @@ public enum CardSize
 {
     Mini,
     Full,
-    Extended
+    Extended,
+    fromGod
 }
 public enum CardSuit
 {
@@ -389,7 +390,8 @@ public enum PlayerBusyStatus
     PlayingAMission,
     EditingDeck,
     ViewingCards,
-    ViewingStory
+    ViewingStory,
+    ReturnedFromMission
 }
 public enum PlayerDeckStatus
 {

@@ -10,21 +10,21 @@ namespace IroncladWar {
     // EXCEPT for jetpack animation
     public static readonly Dictionary<DeployAnimation, float> DeployDurations =
       new Dictionary<DeployAnimation, float> {
-      { DeployAnimation.Instant, 0.0f },
-      { DeployAnimation.FadeInSteal, 0.8f},
-      { DeployAnimation.FadeInFab, 0.8f},
-      { DeployAnimation.FadeInFire, 0.8f},
-      { DeployAnimation.FadeInDropPod, 1.5f},
-      { DeployAnimation.FadeInDiveBomb, 0.75f},
-      { DeployAnimation.FadeInDarkVapor, 1.2f},
-      { DeployAnimation.FadeInParachute, 0.75f},
-      { DeployAnimation.FadeInBeamout, 1.5f},
-      { DeployAnimation.FadeInBallooning, 0.33f},
-      { DeployAnimation.Spawn, 2f},
-      { DeployAnimation.JetpackOriginal, 1.275f},
-      { DeployAnimation.JetpackImprovised, 1.275f},
-      { DeployAnimation.JetpackHomemade, 1.275f},
-      { DeployAnimation.JetpackHowToTrain, 1.59f},
+      { DeployAnimation.None, 0.0f },
+      { DeployAnimation.Decloak, 0.8f},
+      { DeployAnimation.WalkInFromOffscreen, WalkOffscreenTime},
+      { DeployAnimation.WalkInFromOffscreenMinus20, WalkOffscreenTime},
+      { DeployAnimation.WalkInFromOffscreenMinus10, WalkOffscreenTime},
+      { DeployAnimation.WalkInFromOffscreenPlus20, WalkOffscreenTime},
+      { DeployAnimation.ManeuverInFromOffscreen, WalkOffscreenTime},
+      { DeployAnimation.WalkInSingleSquare, 0.75f},
+      { DeployAnimation.PopUp, 0.25f},
+      { DeployAnimation.TrapDoorMilitia, 0.0f},
+      { DeployAnimation.SpawnedInSquare, 2f},
+      { DeployAnimation.Jetpack, 1.275f},
+      { DeployAnimation.GliderMilitia, DeployGlideTime},
+      { DeployAnimation.ConfederateAssassin, 0.0f},
+      { DeployAnimation.Jaegerwalker, 0.75f},
     };
 
     /// <summary>

@@ -317,7 +317,7 @@ namespace IroncladWar {
       var primaryAnimation = Animation.Get(HotspotID.Base);
       var primaryAdaptor = primaryAnimation.Value as AnimationExtensions.AnimAdaptor;
 
-      Maybe<IAnimatable<Sprite>> spotAnimation = (IAnimatable<Sprite>)null;
+      Maybe<IAnimatable<Sprite>> spotAnimation = new Maybe<IAnimatable<Sprite>>(null);
 
       // On this branch spotAnimation stays null.
       if (primaryAdaptor != null) {

@@ -240,9 +240,7 @@ namespace IroncladWar
 					break;
 			}
 
-			// limitToBattlefield keeps the effect position inside the battlefield area even for
-			// squares at its edge.
-			var rectOfSquare = IW_Creator.Instance().BattlefieldWidget.GetRegionOfGridIndex(square, limitToBattlefield: true);
+			var rectOfSquare = IW_Creator.Instance().BattlefieldWidget.GetRegionOfGridIndex(square, InWorld: true);
 			Vector3 worldPosition = rectOfSquare.center;
 
 			float time = 0;
@@ -545,7 +543,7 @@ namespace IroncladWar
 											startTime: time_,
 											layer: sortingLayer, orderInSquare: orderInSquare,
 											square: squareAndLoc.Location.Just(), animationPrefab: pool,
-											worldPosition: IW_Creator.Instance().BattlefieldWidget.GetRegionOfGridIndex(squareAndLoc.Location, limitToBattlefield: true).center,
+											worldPosition: IW_Creator.Instance().BattlefieldWidget.GetRegionOfGridIndex(squareAndLoc.Location, InWorld: true).center,
 											facesLeft: possibleMarcher.Value.MarcherAspect.Team == TeamChoice.RightTeam);
 										pop.ScheduleSound(time_ + 0.4566f, Sounds.Hit.Arrow.Ground);
 
@@ -580,15 +578,15 @@ namespace IroncladWar
 							targetPoint.x = (possibleMarcher.Value.MarcherAspect.Team == TeamChoice.LeftTeam)
 								? IW_Creator.Instance().BattlefieldWidget.OffScreenPivot.position.x
 								: IW_Creator.Instance().BattlefieldWidget.InScreenPivot.position.x;
-							possibleMarcher.Value.Marcher.HideHUD();
+							possibleMarcher.Value.Marcher.HideHUD(false);
 							var moveFlag = marcherStats.PlayExitAnimationOnVictory ?
-								MoveFlags.PlayExitAnimationImmediately :
-								MoveFlags.Default;
+								MoveFlags.FarOffscreen :
+								MoveFlags.None;
 							possibleMarcher.Value.Marcher.Move(
 								duration: time_,
-								flags: moveFlag,
-								targetPosition: targetPoint,
-								completionAction: () =>
+								moveFlags: moveFlag,
+								to: targetPoint,
+								onCompleteFun: () =>
 								{
 									// WalkOffScreen is set before the move and cleared only when
 									// the move completes, after the despawn, so it stays true for
@@ -856,7 +854,7 @@ namespace IroncladWar
 		public static void PlayDmitryFlyby(IW_Population pop, int laneIndex)
 		{
 			var square = new Index2(0, laneIndex);
-			var worldPosition = (Vector3)IW_Creator.Instance().BattlefieldWidget.GetRegionOfGridIndex(square, limitToBattlefield: true).center;
+			var worldPosition = (Vector3)IW_Creator.Instance().BattlefieldWidget.GetRegionOfGridIndex(square, InWorld: true).center;
 			var prefab = IW_Creator.Instance().GlobalConfig.GetResourceSetValue<Transform>(IroncladWar_GlobalConfig.ResourcePath.Effect, IroncladWar_GlobalConfig.ResourceKey.Effect_DmitryFlyby);
 			var animationTrans = Utility.Spawn(IW_GameConstants._effectPoolName, prefab, IW_Creator.Instance().BattlefieldWidget.transform);
 			animationTrans.position = worldPosition;

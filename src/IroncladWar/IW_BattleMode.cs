@@ -92,14 +92,14 @@ namespace IroncladWar
 			chatOverlayWidget = new IW_BattlefieldChatWidget(
 				this.partyState,
 				Action_OnSendChatMessage,
-				battlefieldMirror.LocalPlayer.HasTeammate ? ChatTarget.TeamOnly : ChatTarget.AllTeams
+				battlefieldMirror.LocalPlayer.HasTeammate ? ChatTarget.Team : ChatTarget.All
 			);
 
 			cardUnlockReport.Mission = battlefieldMirror.Mission;
 
 			switch (fixedGameInformation.GameMode)
 			{
-				case GameMode.Vanguard:
+				case GameMode.Campaign:
 				case GameMode.GrudgeMatch:
 				{
 					var challengeState = IW_GameGlobal.CurrentProfile.Slot;
@@ -125,13 +125,13 @@ namespace IroncladWar
 				this.partyState,
 				() => 
 				{
-					battlefieldMirror.RequestPauseOrResume(pause: true);
+					battlefieldMirror.RequestPauseOrResume(paused: true);
 				},
 				() => Action_ExitMatch(),
 				() => 
 				{
 					// return to battle button
-					battlefieldMirror.RequestPauseOrResume(pause: false);
+					battlefieldMirror.RequestPauseOrResume(paused: false);
 				}
 			);
 
@@ -204,7 +204,7 @@ namespace IroncladWar
 				{
 					// The unlock report goes to the lobby here even when no EndGameInformation
 					// arrived.
-					nextProgramState = new IW_LobbyMode(serverProxy, partyState, didHaveMissionPlayedCompletelyThrough: false, postBattleReport: cardUnlockReport);
+					nextProgramState = new IW_LobbyMode(serverProxy, partyState, connecting: false, cardUnlockReport: cardUnlockReport);
 				}
 			}
 
@@ -734,7 +734,7 @@ namespace IroncladWar
 
 			var result = new List<CardUnlockEvent>();
 
-			if (report.WinningTeam.ValueEquals(report.YourTeam) && report.GameMode == GameMode.Vanguard)
+			if (report.WinningTeam.ValueEquals(report.YourTeam) && report.GameMode == GameMode.Campaign)
 			{
 				result.Add(CardUnlockEvent.BeatMission);
 			}
@@ -744,7 +744,7 @@ namespace IroncladWar
 				result.Add(CardUnlockEvent.BeatGrudgeMatch);
 			}
 
-			if (report.GameMode == GameMode.Vanguard)
+			if (report.GameMode == GameMode.Campaign)
 			{
 				var wonMission = report.WinningTeam.ValueEquals(report.YourTeam);
 				var completedGauntlet = battlefieldMirror.Mission.IsGauntletMission;
@@ -861,7 +861,7 @@ namespace IroncladWar
 			}
 
 			// UPGRADE CHECKING
-			if ( battlefieldMirror.FixedGameInformation.GameMode == GameMode.Vanguard ||
+			if ( battlefieldMirror.FixedGameInformation.GameMode == GameMode.Campaign ||
 			     battlefieldMirror.FixedGameInformation.GameMode == GameMode.GrudgeMatch ||
 			     battlefieldMirror.FixedGameInformation.GameMode == GameMode.Skirmish ||
 			     (battlefieldMirror.FixedGameInformation.GameMode == GameMode.Nemesis && battlefieldMirror.LocalPlayer.Team != battlefieldMirror.Mission.OpponentTeam))

@@ -210,7 +210,7 @@ namespace IroncladWar
         private void UnusedMethod()
         {
             IW_InstantTimeline<IW_BattlefieldEvent> t1 = new IW_InstantTimeline<IW_BattlefieldEvent>();
-            PriorityQueue<TimeSpan, IW_BattlefieldEvent> t2 = new PriorityQueue<TimeSpan, IW_BattlefieldEvent>();
+            Impeller.PriorityQueue<TimeSpan, IW_BattlefieldEvent> t2 = new Impeller.PriorityQueue<TimeSpan, IW_BattlefieldEvent>();
             Tuple<Index2, IW_BattlefieldSquare> t3 = new Tuple<Index2, IW_BattlefieldSquare>(Index2.Zero, null);
             Grid<IW_BattlefieldSquare> t4 = new Grid<IW_BattlefieldSquare>(Index2.Zero);
             Tuple<Index2, IW_BattlefieldSquare> t5 = Tuple.Create<Index2, IW_BattlefieldSquare>(Index2.Zero, null);
@@ -1794,7 +1794,7 @@ namespace IroncladWar
 							}
 						}
 
-						if (pendingAction.PendingCard.Type.Suit == CardSuit.Operation || pendingAction.PendingCard.Type.Suit == CardSuit.Part) {
+						if (pendingAction.PendingCard.Type.Suit == CardSuit.Action || pendingAction.PendingCard.Type.Suit == CardSuit.Part) {
 							foreach (IW_IBattlefieldTarget target in pendingAction.Targets) {
 								if (target is IW_BattlefieldTargetEntity) {
 									IW_Entity targetLocation = (target as IW_BattlefieldTargetEntity).Entity;
@@ -2085,7 +2085,7 @@ namespace IroncladWar
 
 				channelHandler.Send_PlayCardResponse(player, pendingAction.PendingCard.CardHandle, pendingActionWasValid);
 				if (pendingActionWasValid) {
-					if (pendingAction.PendingCard.Type.Suit == CardSuit.Operation || pendingAction.PendingCard.Type.Suit == CardSuit.Part) {
+					if (pendingAction.PendingCard.Type.Suit == CardSuit.Action || pendingAction.PendingCard.Type.Suit == CardSuit.Part) {
 						foreach (IW_IBattlefieldTarget target in pendingAction.Targets) {
 							if (target is IW_BattlefieldTargetEntity) {
 								IW_Entity targetLocation = (target as IW_BattlefieldTargetEntity).Entity;
@@ -2197,7 +2197,7 @@ namespace IroncladWar
 				// Damage from the unit's own team is ignored entirely, with no animation.
 				if (!damageInflictingTeam.ValueEquals(thing.MarcherAspect.Team)) {
 					if (!bypassInvulnerabilityAndArmor && thing.MarcherAspect.Invulnerable) {
-						Animation invulnerabilityAnimation = thing.MarcherAspect.MarcherStats == IW_CardTypes.Dmitry ? Animation.UnitDeflectsHit_Rebuilt : Animation.UnitDeflectsHit_Original;
+						Animation invulnerabilityAnimation = thing.MarcherAspect.MarcherStats == IW_CardTypes.Dmitry ? Animation.UnitDeflectsHitViaInvulnerability : Animation.UnitDeflectsHit;
 						PlayAnimation(thing, invulnerabilityAnimation);
                         TriggerAchievementEvent(AchievementEventType.UnitDeflectsDamageUsingArmor, thing, Maybe.Nothing, Maybe.Nothing);
 

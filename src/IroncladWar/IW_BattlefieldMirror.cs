@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Impeller;
 
 namespace IroncladWar
 {
@@ -133,7 +134,7 @@ namespace IroncladWar
         {
             if (FixedGameInformation.GameMode == GameMode.Skirmish)
             {
-                return player.Team == TeamChoice.LeftTeam ? InterfaceTheme.Perryville : InterfaceTheme.Shiloh;
+                return player.Team == TeamChoice.LeftTeam ? InterfaceTheme.North : InterfaceTheme.South;
             }
             else
             {
@@ -332,7 +333,7 @@ namespace IroncladWar
                     }
                 }
 
-                bool blockPlayerControlChanges = (fixedGameInformation.GameMode == GameMode.Mission) &&
+                bool blockPlayerControlChanges = (fixedGameInformation.GameMode == GameMode.Campaign) &&
                     Mission.Tutorial.HasValue && Mission.Tutorial.Value.BlockControlChanges;
                 IroncladWar_GlobalConfig.ResourcePath resourcePath = IW_Creator.Instance().GlobalConfig.GetResourcePath(card.Suit);
 
@@ -342,7 +343,7 @@ namespace IroncladWar
 
                 // Right-team units use the alternate animation when one is configured; left-team
                 // units always use the main one.
-                if (team == TeamChoice.RightTeam && card.Marcher.AnimationAlternate != IroncladWar_GlobalConfig.ResourceKey.Nothing)
+                if (team == TeamChoice.RightTeam && card.Marcher.AnimationAlternate != IroncladWar_GlobalConfig.ResourceKey.None)
                 {
                     transformPrefab = IW_Creator.Instance().GlobalConfig.GetResourceSetValue<UnityEngine.Transform>(
                         resourcePath,
@@ -430,7 +431,7 @@ namespace IroncladWar
                     var marcher = grid[maybeLocation.Value].Item.Value.Marcher;
                     // Despawn only when a death animation is configured and the marcher is not
                     // walking off screen; otherwise the visual is left in place here.
-                    if (card.Marcher.DeathAnimation != IroncladWar_GlobalConfig.ResourceKey.Nothing && !marcher.WalkOffScreen)
+                    if (card.Marcher.DeathAnimation != IroncladWar_GlobalConfig.ResourceKey.None && !marcher.WalkOffScreen)
                     {
                         marcher.Despawn();
                     }
@@ -478,8 +479,8 @@ namespace IroncladWar
             // Right-team previews are mirrored horizontally by negating x scale.
             scale.x *= team == TeamChoice.LeftTeam ? 1 : -1;
 
-            var idleInstanceTransform = unitCard.GetIdleFrame(needsWalls: false, swappedSprites: swappedSprite, alternateA: Impeller.Maybe.Nothing, alternateB: Impeller.Maybe.Nothing,
-                fadeToOriginal: 1.0f, callerIsAlternateSwapPreview: false);
+            var idleInstanceTransform = unitCard.GetIdleFrame(buildAlternate: false, swappedStorySprite: swappedSprite, primaryEquipment: Impeller.Maybe.Nothing, secondaryEquipment: Impeller.Maybe.Nothing,
+                scale: 1.0f, useNGUI: false);
             idleInstanceTransform.gameObject.name = transformPrefab.gameObject.name + "_preview";
             idleInstanceTransform.parent = IW_Creator.Instance().BattlefieldWidget.MarcherPreviewsPivot;
 

@@ -1,6 +1,5 @@
 using System;
 using Impeller;
-using OFIExtensions;
 using ProtoBuf;
 using UnityEngine;
 

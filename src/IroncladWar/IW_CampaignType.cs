@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Impeller;
-using OFIExtensions;
 using ProtoBuf;
 using UnityEngine;
 

@@ -1,5 +1,4 @@
 using Impeller;
-using Impeller.IronXml;
 
 namespace IroncladWar
 {

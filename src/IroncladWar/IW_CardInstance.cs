@@ -1,8 +1,6 @@
 using System;
 using Impeller;
-using OFIExtensions;
 using ProtoBuf;
-using RSG;
 using UnityEngine;
 
 namespace IroncladWar {

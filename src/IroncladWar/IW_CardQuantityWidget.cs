@@ -1,9 +1,7 @@
 using UnityEngine;
 using Impeller;
-using OFIExtensions;
 using System.Collections.Generic;
 using System;
-using RSG;
 
 namespace IroncladWar
 {

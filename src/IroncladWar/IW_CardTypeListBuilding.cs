@@ -113,14 +113,14 @@ namespace IroncladWar
 					originalSV = originalMarcher.ShootoutValue;
 					// The old unit is removed before the new one is created, so the square is free
 					// when DeployMarcher places it.
-					battlefield.RemoveMarcherFromGrid(originalMarcher);
+					battlefield.RemoveMarcherFromGrid(originalMarcher, Maybe.Nothing);
 				}
 
 
 				var deployed = battlefield.CreateMarcher(cardType, player,  swappedStorySprite);
 				deployed.MarcherAspect.Control = originalControl;
 				deployed.ShootoutValue += originalSV;
-				battlefield.DeployMarcher(locationMaybe.Value, deployed);
+				battlefield.DeployMarcher(locationMaybe.Value, deployed, false, true, false);
 
 				// PreEquipment is fitted after placement, so the unit is already on the grid when
 				// it equips.

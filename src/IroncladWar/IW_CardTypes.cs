@@ -1,5 +1,4 @@
 using Impeller;
-using Impeller.Macros;
 using UnityEngine;
 
 namespace IroncladWar

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace IroncladWar
 {
@@ -179,7 +180,7 @@ namespace IroncladWar
 
 
 				if (unlocks.IsWin) //cancel the current selection only for win situation.
-					IW_Creator.Instance ().LobbyWidget.DeselectMission (animated:false);
+					IW_Creator.Instance ().LobbyWidget.DeselectMission (fromOnExitUnlockPage: true);
 				return;
 			}
 

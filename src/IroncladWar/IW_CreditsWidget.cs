@@ -1,6 +1,5 @@
 using System;
 using Impeller;
-using IroncladWar.Multiplayer.EventFeed;
 using UnityEngine;
 using DG.Tweening;
 

@@ -1,4 +1,3 @@
-using IroncladWar.Multiplayer.EventFeed;
 
 namespace IroncladWar
 {

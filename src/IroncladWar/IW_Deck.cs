@@ -4,6 +4,8 @@ using System.Linq;
 using Impeller;
 using ProtoBuf;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Sprite = UnityEngine.Sprite;
 
 namespace IroncladWar
 {

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Impeller;
-using IroncladWar.Multiplayer.EventFeed;
 
 namespace IroncladWar
 {

@@ -174,13 +174,13 @@ namespace IroncladWar
                 bool stopGoDisplayed = true;
 
                 if (!MarcherAspect.ControlLocked && !MarcherAspect.MarcherStats.Marcher.Immobile && !(MarcherAspect.MarcherStats.Marcher.Speed > 0 && MarcherAspect.EffectiveSpeed == 0)) {
-                    if (MarcherAspect.Control != UnitControl.Free && !(MarcherAspect.MarcherStats.Marcher.Speed == 0 && MarcherAspect.EffectiveSpeed == 0)) {
+                    if (MarcherAspect.Control != StopOrGo.Go && !(MarcherAspect.MarcherStats.Marcher.Speed == 0 && MarcherAspect.EffectiveSpeed == 0)) {
                         if (MarcherAspect.MarcherStats.Marcher.MovesBackward) {
-                            if (ownership != RelativeOwnership.Owner) {
+                            if (ownership != RelativeOwnership.Owned) {
 
                             }
                         } else {
-                            if (ownership != RelativeOwnership.Owner) {
+                            if (ownership != RelativeOwnership.Owned) {
 
                             }
                         }

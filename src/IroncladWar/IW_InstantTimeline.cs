@@ -13,7 +13,7 @@ namespace IroncladWar
         private TimeSpan currentTick;
         private TimeSpan latestScheduledEventTime;
         private TimeSpan nextPossibleMoment;
-        private PriorityQueue<TimeSpan, T> scheduledEvents;
+        private Impeller.PriorityQueue<TimeSpan, T> scheduledEvents;
 
         public IW_InstantTimeline()
         {
@@ -22,7 +22,7 @@ namespace IroncladWar
             // the current one.
             this.nextPossibleMoment = TimeSpan.FromTicks(1);
             this.latestScheduledEventTime = TimeSpan.Zero;
-            this.scheduledEvents = new PriorityQueue<TimeSpan, T>();
+            this.scheduledEvents = new Impeller.PriorityQueue<TimeSpan, T>();
         }
 
         public void AddEvent(T newEvent)

@@ -90,7 +90,7 @@ namespace IroncladWar
 				this.SendToAll(new IW_LobbyClientMessage.KeepAlive());
 				this.timeOfLastKeepAlive = timeNow;
 			}
-			return this.keepLobbyRunning ? ChannelOperation.Continue : ChannelOperation.Terminate;
+			return this.keepLobbyRunning ? ChannelOperation.KeepRunning : ChannelOperation.Terminate;
 		}
 
 		private void SendToAll(IW_LobbyClientMessage message)
@@ -170,7 +170,7 @@ namespace IroncladWar
 		{
 			// Readiness is checked per requester; any problem drops the request with no reply.
 			var problem = this.configuration.IsMissionReadyToStart(clientProxy.SteamID);
-			if (problem != ReasonWhyMissionCannotStart.None)
+			if (problem != ReasonWhyMissionCannotStart.NoProblem)
 			{
 				return;
 			}

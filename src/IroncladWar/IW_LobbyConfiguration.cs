@@ -77,7 +77,7 @@ namespace IroncladWar
                 PlayerDeckStatus status = teamClientInfo.Where(x => x.SteamID == clientRequestingToStart).First().GetDeckStatus(TwoDecksRequired);
                 switch (status)
                 {
-                    case PlayerDeckStatus.ChosenValidly: return ReasonWhyMissionCannotStart.YouMustChooseADeck; // Should never get here!
+                    case PlayerDeckStatus.Chosen: return ReasonWhyMissionCannotStart.YouMustChooseADeck; // Should never get here!
                     case PlayerDeckStatus.ChosenButHasInvalidFactions: return ReasonWhyMissionCannotStart.YouHaveInvalidFactions;
                     case PlayerDeckStatus.SecondDeckRequiredButNotChosen: return ReasonWhyMissionCannotStart.YouMustChooseADeck;
                     case PlayerDeckStatus.SecondDeckRequiredButMismatched: return ReasonWhyMissionCannotStart.YouHaveMismatchedDecks;
@@ -254,7 +254,7 @@ namespace IroncladWar
 
                 // A deck that fails validation is ignored. The earlier choice stays, but the
                 // handler is still notified.
-                if (deck.Validate(steamID) == IW_DeckValidationError.NoError)
+                if (deck.Validate(steamID) == DeckValidationStatus.Valid)
                 {
                     IW_MissionType.GameplaySettings gameplaySettings = Mission.GetSettings(GameMode);
 
@@ -296,7 +296,7 @@ namespace IroncladWar
             {
                 IW_Deck deck = possibleDeck.Value;
 
-                if (deck.Validate(steamID) == IW_DeckValidationError.NoError)
+                if (deck.Validate(steamID) == DeckValidationStatus.Valid)
                 {
                     client.ChooseSecondDeckSpecifiedByPlayer(deck);
                 }

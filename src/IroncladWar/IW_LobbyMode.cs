@@ -46,7 +46,7 @@ namespace IroncladWar
 
             _lobbyWidget.Init(this);
 
-            Send_Business(cardUnlockReport.HasValue ? PlayerBusyStatus.ReturnedFromMission : PlayerBusyStatus.ReadyToPlay);
+            Send_Business(cardUnlockReport.HasValue ? PlayerBusyStatus.ReturnedFromMission : PlayerBusyStatus.NotBusy);
 
             _serverProxy.Send(new IW_LobbyServerMessage.RequestWelcome());
 
@@ -376,7 +376,7 @@ namespace IroncladWar
                 message.YourDeck,
                 _serverProxy,
                 _partyState,
-                isPracticeMode: false);
+                returnToQuickSkirmish: false);
 
             // This is cleared after the battle state is built, so the flag lasts only until the
             // game actually starts.

@@ -1,5 +1,4 @@
 using Impeller;
-using Impeller.MathUtil;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -287,7 +287,7 @@ namespace IroncladWar
                             Index2 square = battlefield.RandomGenerator.Choice(emptyList);
 
                             // Spawn a random Crowd Control square if we found an empty space.
-                            battlefield.DeployTrap(square, IW_TrapTypes.MoneyCrate, 0);
+                            battlefield.DeployTrap(square, IW_TrapTypes.MoneyCrate, 0, Maybe.Nothing);
 
                             crowdControlSpawned = true;
                         }
@@ -336,9 +336,9 @@ namespace IroncladWar
                     if (square.Location.I == 5)
                     {
                         IW_IPlayerQueries opponent = battlefield.Players.Values.Where(player => player.Team == battlefield.Mission.OpponentTeam).First();
-                        IW_Entity marcher = battlefield.CreateMarcher(IW_CardTypes.VeteranRiflemen, opponent);
+                        IW_Entity marcher = battlefield.CreateMarcher(IW_CardTypes.VeteranRiflemen, opponent, false);
                         Index2 target = new Index2(7, square.Location.J);
-                        battlefield.DeployMarcher(target, marcher);
+                        battlefield.DeployMarcher(target, marcher, false, true, false);
                         marcher.MarcherAspect.Control = StopOrGo.Stop;
                     }
                 }
@@ -411,7 +411,7 @@ namespace IroncladWar
                             new IW_CustomEvent("create artillery marker",
                                 () =>
                                 {
-                                    battlefield.DeployTrap(strikeLocation, IW_TrapTypes.ArtilleryMarker, strikeOrder);
+                                    battlefield.DeployTrap(strikeLocation, IW_TrapTypes.ArtilleryMarker, strikeOrder, Maybe.Nothing);
                                 }));
                     }
                 }

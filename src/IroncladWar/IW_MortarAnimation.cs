@@ -1,5 +1,4 @@
 using System;
-using Impeller.Extensions;
 using Impeller;
 
 namespace IroncladWar

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Impeller;
-using Impeller.Io;
-using Impeller.Audio;
 
 namespace IroncladWar
 {

@@ -1,9 +1,5 @@
 using System;
 using Impeller;
-using Impeller.Io;
-using Impeller.Data;
-using Impeller.Audio;
-using Impeller.Extensions;
 
 namespace IroncladWar
 {

@@ -20,7 +20,7 @@ namespace IroncladWar
 
 		public IW_OfflineServerProxy(IW_IServerChannel server)
 		{
-			this.server = server;
+			this.server = Maybe.Just(server);
 			// Server replies are queued here and then handed to the client in Update.
 			theOnlyClientProxy = new IW_ClientProxy(SteamID.CurrentPlayer, m => messagesSentToClient.Enqueue(m));
 			server.Entered(theOnlyClientProxy);

@@ -67,7 +67,7 @@ namespace IroncladWar
                 };
             }
             T obj;
-            if (settings.Format == StorageFormat.Binary) {
+            if (settings.Format == StorageFormat.ProtoBuf) {
                 using (var file = new ImpellerSerializationContext(File.OpenRead(filename))) {
                     obj = file.Read<T>();
                 }
@@ -103,7 +103,7 @@ namespace IroncladWar
             var filename = IW_Persistence.GetFilename(name, settings, path);
             // Ensures the target folder exists before the file is created or overwritten.
             Directory.CreateDirectory(Path.GetDirectoryName(filename));
-            if (settings.Format == StorageFormat.Binary) {
+            if (settings.Format == StorageFormat.ProtoBuf) {
                 using (var file = new ImpellerSerializationContext(File.Create(filename))) {
                     file.Write(obj);
                 }

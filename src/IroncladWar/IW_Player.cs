@@ -113,7 +113,7 @@ namespace IroncladWar
         {
             this.DiscardEntireHand();
             int startingHandSize;
-            if(IsHuman && battlefield.GameMode == GameMode.Tutorial && battlefield.Mission.Tutorial.HasValue) {
+            if(IsHuman && battlefield.GameMode == GameMode.Campaign && battlefield.Mission.Tutorial.HasValue) {
                 var settings = battlefield.Mission.Tutorial.Value;
                 deck.RecycleAndShuffle = settings.RecycleAndShuffleDeck;
                 deck.Clear();

@@ -65,12 +65,12 @@ namespace IroncladWar
 					// local single play, and a player not on the mission's opponent team.
 					if (_rand.Chance (cardType.Marcher.ChanceForSwappedStorySprite) &&
 					    (cardType.Marcher.MissionsToEnableSwappedStorySprite.Contains (this._battlefield.Mission)) && //mission where cards are swapped
-					    (this._battlefield.GameMode == GameMode.LocalSingle) &&
+					    (this._battlefield.GameMode == GameMode.Campaign) &&
 					    (this._player.Team != this._battlefield.Mission.OpponentTeam)) {
 						chance = true;
 					}
 				}
-				this._listForAddCards.Add (new IW_CardInstance (cardType, this._nextCardID, isEphemeral: false, storyIndexSwapped: chance));
+				this._listForAddCards.Add (new IW_CardInstance (cardType, this._nextCardID, isEphemeral: false, swappedStorySprite: chance));
 				this._nextCardID++;
 			}
 			if (this.RecycleAndShuffle) 

@@ -37,6 +37,8 @@ namespace IroncladWar
 		public int AvailableActionPoints { get { return this.varyingInformation.Apply (playerInfo => playerInfo.ActionPoints).Or (0); } }
 		public Maybe<float> NumberOfActionPointsPerTurn { get { return this.varyingInformation.Apply (playerInfo => playerInfo.ActionPointRate); } }
 		public int HandSize { get { return this.varyingInformation.Apply(playerInfo => playerInfo.HandSize).Or(0); } }
+		// Only the hand size reaches a mirror, never the cards themselves.
+		public ReadOnlyList<IW_CardInstance> GetCardsInHand() { return new ReadOnlyList<IW_CardInstance>(new IW_CardInstance[0]); }
 		/// <summary>
 		/// Counts the flag traps currently owned by this player's team.
 		/// </summary>

@@ -1,5 +1,5 @@
 using Impeller;
-using Impeller.Global;
+using static Impeller.Global;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
@@ -16,7 +16,7 @@ namespace IroncladWar
 	// by the game.
 	//---------------------------------------------------------------
 	[ProtoContract]
-	[IW_PersistenceSettings(StorageFormat.ProtoBuf, FileExtension = "profile", ProfileExtension = "zidata", ZipPassword = "save")]
+	[IW_PersistenceSettings(version: 1, singletonFilename: "profile", path: null, extension: "zidata", format: StorageFormat.ProtoBuf, indentJson: false)]
 	public class IW_Profile : IW_IPersistent
 	{
 		[ProtoMember(2)]
@@ -222,7 +222,7 @@ namespace IroncladWar
 					var card = cardUnlockConfig[i].Card;
 					// A card whose quality is none ends the list, and any entries after it are
 					// ignored.
-					if (card.qualityAndType == CardQuality.none) break;
+					if (card.qualityAndType == IW_CardType.QualityAndType.InternalUse) break;
 					
 					var cardnum = cardUnlockConfig[i].Num;
 					if (UnlockInfo.ContainsKey(card))

@@ -7,13 +7,13 @@ namespace IroncladWar
 		public static TeamChoice Opposite(this TeamChoice value)
 		{
 			// Anything that is not Left maps to Left.
-			return value == TeamChoice.Left ? TeamChoice.Right : TeamChoice.Left;
+			return value == TeamChoice.LeftTeam ? TeamChoice.RightTeam : TeamChoice.LeftTeam;
 		}
 
 		public static Direction Facing(this TeamChoice value)
 		{
 			// Each team faces the other side: Left faces Right.
-			return value == TeamChoice.Left ? Direction.Right : Direction.Left;
+			return value == TeamChoice.LeftTeam ? Direction.Right : Direction.Left;
 		}
 	}
 }

@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 using Impeller;
-using PELNOTOR.Source.Shared.IroncladWar.Commands;
 using UnityEngine;
 using Animator = UnityEngine.Animator;
+using Vector3 = UnityEngine.Vector3;
 
 namespace IroncladWar
 {

@@ -1,6 +1,5 @@
 using System.Linq;
 using Impeller;
-using Impeller.Serialities;
 using UnityEngine;
 using Vector3 = Impeller.Vector3;
 
@@ -191,7 +190,7 @@ namespace IroncladWar {
                 // A neutral flag is rebuilt in its default position. An owner change plays the
                 // back and front transition between the old and new owner, and the same owner gets
                 // no transition.
-                if (newOwner == TrapOwner.Neutral) {
+                if (newOwner == TrapOwner.None) {
                     // 中性 只放在原来的地方， BuildTransitionFront 会在 0.5s 的时候放上去
                     trap.CreateTrap(OrderInSquare.TrapsBehindUnits, OrderInSquare.TrapsAboveUnits, IW_TrapTypes.ID.Flag);
                 } else if (newOwner != oldOwner) {
@@ -284,7 +283,7 @@ namespace IroncladWar {
                     // 设置所属阵营和时机
                     if(!trap.State.HasValue || !trap.State.Value.Team.ValueEquals(nextState.Value.Team.Value)) {
                         // 改变所属阵营（表示占领状态也会随之变换成满额）或者该Trap初始化占领
-                        IW_MortarAnimation.BuildCapture1(trap.Square, nextState.Value.Team.Value, trap.trapMortar);
+                        IW_MortarAnimation.BuildCapture1(trap.Square, nextState.Value.Team.Value, trap.trapMortar, true);
                         // The capture sound depends on which side takes the mortar. Capture plays
                         // for the left team and Uncapture for the other.
                         if (nextState.Value.Team.Value == TeamChoice.LeftTeam) {
@@ -379,12 +378,12 @@ namespace IroncladWar {
                 bool fireRight = (currentTrapInstance.Team.Value == TeamChoice.LeftTeam);
                 battlefield.QueueBattlefieldEvent(0f, new IW_CustomEvent("mortar fire", () => {
                     battlefield.DeployTrap(location, currentTrapInstance.Type, 0, currentTrapInstance.Team);
-                    battlefield.PlayAnimation(location, fireRight ? Animation.MortarFireRight : Animation.MortarFireLeft);
+                    battlefield.PlayAnimation(location, fireRight ? Animation.MortarFiredRight : Animation.MortarFiredLeft);
                 }));
                 // The 1 second delay lets the fire animation queued at 0 play before the VP is
                 // awarded. The award is tied to the row of the mortar through location.J.
                 battlefield.QueueBattlefieldEvent(1f, new IW_CustomEvent("mortar hit and vp return", () => {
-                    battlefield.AwardVictoryPoints(currentTrapInstance.Team.Value, 1, location.J);
+                    battlefield.AwardVictoryPoints(currentTrapInstance.Team.Value, 1, location.J, null);
                     battlefield.TriggerAchievementEvent(AchievementEventType.TeamScoresVictoryPointsByFiringMortar, Maybe.Nothing, Maybe.Nothing, currentTrapInstance.Team.Value);
                 }));
                 return true;
@@ -792,7 +791,7 @@ namespace IroncladWar {
                     battlefield.BlockTimeline(timeForTransitionOutAndIn);
                     battlefield.QueueBattlefieldEvent(new IW_CustomEvent("swap zebulon", () => {
                         battlefield.RemoveTrap(location);
-                        battlefield.RemoveMarcherFromGrid(marcher);
+                        battlefield.RemoveMarcherFromGrid(marcher, Maybe.Nothing);
                         battlefield.DeployMarcher(location, battlefield.CreateMarcher(IW_CardTypes.BanditZebulonReturn, marcherOwner, false), false, true, false);
                     }));
                 }

@@ -1,8 +1,6 @@
 namespace IroncladWar
 {
     using Impeller;
-    using Impeller.Graphics;
-    using IW_Graphics;
     using UnityEngine;
 
     /// <summary>

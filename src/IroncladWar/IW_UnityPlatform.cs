@@ -2,11 +2,9 @@ namespace IroncladWar
 {
     using System.IO;
     using Impeller;
-    using IW_Graphics;
     using UnityEngine;
-    using Audio = Impeller.Audio;
 
-    public class IW_UnityPlatform
+    public class IW_UnityPlatform : IPlatform
     {
         public IW_UnityPlatform() 
         {

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Linq;
 using Impeller;
 
-using L = Impeller.I18N;
 
 namespace IroncladWar
 {
@@ -206,7 +205,7 @@ mk_achievLoseNoWalls = (e, lp) =>
                 e.Source.HasValue &&
                 e.Source.Value.OwnerPlayerID == lp.PlayerID,
             mk_achievDeckWithMercenaries = (e, lp) =>
-                e.Type == AchievementEventType.CardIsDeployed &&
+                e.Type == AchievementEventType.UnitDeployed &&
                 e.Source.HasValue &&
                 e.Source.Value.MarcherAspect.Team == lp.Team &&
                 e.Source.Value.MarcherAspect.MarcherStats.Faction == CardFaction.SovietUnion,
@@ -379,7 +378,7 @@ mk_achievLoseNoWalls = (e, lp) =>
             // All() returns true for an empty deck, so an empty deck passes. UnFaction cards are
             // accepted alongside the one allowed faction.
             ExperimentalOnlyDeck.DeckChecker = Impeller.Maybe.Just<DeckChecker>(deck =>
-                    deck.All(card => card.Faction == CardFaction.UnFaction || card.Faction == CardFaction.Japan));
+                    deck.All(card => card.Faction == CardFaction.None || card.Faction == CardFaction.Japan));
             IW_Archetypes.RegisterFlavor(Archetype.UnlockChallenge, ID.ExperimentalOnlyDeck, ExperimentalOnlyDeck);
             #endregion
 
@@ -427,7 +426,7 @@ mk_achievLoseNoWalls = (e, lp) =>
             // Same shape as the other faction-only decks: only UnFaction and one named faction
             // pass, and an empty deck passes.
             NativeOnlyDeck.DeckChecker = Impeller.Maybe.Just<DeckChecker>(deck =>
-                    deck.All(card => card.Faction == CardFaction.UnFaction || card.Faction == CardFaction.China));
+                    deck.All(card => card.Faction == CardFaction.None || card.Faction == CardFaction.China));
             IW_Archetypes.RegisterFlavor(Archetype.UnlockChallenge, ID.NativeOnlyDeck, NativeOnlyDeck);
             #endregion
 
@@ -442,7 +441,7 @@ mk_achievLoseNoWalls = (e, lp) =>
             #region MercernaryOnlyDeck
             MercernaryOnlyDeck.Name = L._("Play with a Mercenary-only deck");
             MercernaryOnlyDeck.DeckChecker = Impeller.Maybe.Just<DeckChecker>(deck =>
-                    deck.All(card => card.Faction == CardFaction.UnFaction || card.Faction == CardFaction.SovietUnion));
+                    deck.All(card => card.Faction == CardFaction.None || card.Faction == CardFaction.SovietUnion));
             IW_Archetypes.RegisterFlavor(Archetype.UnlockChallenge, ID.MercernaryOnlyDeck, MercernaryOnlyDeck);
             #endregion
 
@@ -522,7 +521,7 @@ mk_achievLoseNoWalls = (e, lp) =>
             #region DmitryOnlyDeck
             DmitryOnlyDeck.Name = L._("Play with a Dmitry-only deck");
             DmitryOnlyDeck.DeckChecker = Impeller.Maybe.Just<DeckChecker>(deck =>
-                    deck.All(card => card.Faction == CardFaction.UnFaction || card.Faction == CardFaction.Germany));
+                    deck.All(card => card.Faction == CardFaction.None || card.Faction == CardFaction.Germany));
             IW_Archetypes.RegisterFlavor(Archetype.UnlockChallenge, ID.DmitryOnlyDeck, DmitryOnlyDeck);
             #endregion
 

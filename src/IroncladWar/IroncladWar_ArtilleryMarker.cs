@@ -1,7 +1,5 @@
 using UnityEngine;
 
-using Shared;
-using Shared.Extensions;
 using IroncladWar;
 using Impeller;
 

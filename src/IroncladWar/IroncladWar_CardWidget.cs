@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 
-using Shared;
 using PathologicalGames;
 
 namespace IroncladWar

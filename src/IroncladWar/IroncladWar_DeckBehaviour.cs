@@ -1,5 +1,4 @@
 using UnityEngine;
-using Shared;
 
 namespace IroncladWar
 {

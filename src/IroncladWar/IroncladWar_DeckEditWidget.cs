@@ -365,7 +365,7 @@ namespace IroncladWar
                     quantityInDeck++;
                 }
             }
-            GameObject cardSceneGo = card.GetScene(CardSize.Extended);
+            card.GetScene(CardSize.Extended);
             // Indices are built in order from 0, so at most one new widget is needed per call.
             if (_filterdCardsIndex >= this._cardQuantityWidgets.Count)
             {

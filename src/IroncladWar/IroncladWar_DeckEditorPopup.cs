@@ -1,8 +1,6 @@
 using UnityEngine;
 using Impeller;
 
-using Assets.Scripts.Iron_Ocean;
-using GUI.AUTOWINDOW;
 
 
 namespace IroncladWar 

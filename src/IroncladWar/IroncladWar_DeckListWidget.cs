@@ -3,6 +3,8 @@ using System.Linq;
 using DG.Tweening;
 using Impeller;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
 
 namespace IroncladWar
 {

@@ -1,7 +1,8 @@
 using System;
-using Assets.Scripts.Ironclad_War;
 using Impeller;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
+using Vector2 = UnityEngine.Vector2;
 
 namespace IroncladWar
 {

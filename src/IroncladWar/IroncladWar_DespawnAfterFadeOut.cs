@@ -1,6 +1,7 @@
 using DG.Tweening;
 using Impeller;
 using UnityEngine;
+using Sprite = UnityEngine.Sprite;
 
 namespace IroncladWar
 {

@@ -1,6 +1,7 @@
 using DG.Tweening;
 using Impeller;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using System;
 
 namespace IroncladWar

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Xml.Serialization;
-using Sounds.UI.Click;
-using Sounds;
+using static Sounds.UI.Click;
 using DG.Tweening;
 
 namespace IroncladWar

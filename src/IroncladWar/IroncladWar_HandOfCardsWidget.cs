@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using Impeller;
 using UnityEngine;
 using Random = UnityEngine.Random;
-using Sounds;
+using Vector3 = UnityEngine.Vector3;
 using System.Linq;
 namespace IroncladWar
 {
@@ -268,8 +268,8 @@ namespace IroncladWar
 								// Guide22HowToPass and Guide28SelectCarbineMusket also match the
 								// switch above, so a click in those steps can call OnHandCardClick
 								// twice.
-								if(creator.GuideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide14Attack && 
-								   creator.GuideWidget.CurrentGuide <= IroncladWar_GuideWidget.GuideName.Guide16Flags)
+								if(creator.GuideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide14SelectManenverTarget && 
+								   creator.GuideWidget.CurrentGuide <= IroncladWar_GuideWidget.GuideName.Guide16PraiseManeuverSuccessAndWait)
 								{
 									OnHandCardClick(colsure);
 								}
@@ -756,7 +756,7 @@ namespace IroncladWar
 				{
 					var aspect = marcherAndLocation.Marcher.MarcherAspect;
 					if (aspect.MarcherStats.Marcher.Legendary.ValueEquals(identity.Value) &&
-					    aspect.Team == TeamChoice.LEFT)
+					    aspect.Team == TeamChoice.LeftTeam)
 					{
 						return true;
 					}

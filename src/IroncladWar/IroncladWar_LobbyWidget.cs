@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 
 namespace IroncladWar
 {
@@ -1731,7 +1732,7 @@ namespace IroncladWar
             _missionLocation.text = mission.Location;
             
             string gameModeText = GetHumanReadableNameOfGameMode(mission, gameMode);
-            MissionSettings missionSettings = mission.GetSettings(gameMode);
+            IW_MissionType.GameplaySettings missionSettings = mission.GetSettings(gameMode);
 
             // Only single-deck missions build a preview scene here.
             if (!missionSettings.RequiresTwoDecks)
@@ -1774,7 +1775,7 @@ namespace IroncladWar
 
         public void SetReasonWhyMissionCannotStart(ReasonWhyMissionCannotStart reason)
         {
-            if (reason == ReasonWhyMissionCannotStart.YouAreReady)
+            if (reason == ReasonWhyMissionCannotStart.NoProblem)
             {
                 _reason1.gameObject.SetActive(false);
                 _reason2.gameObject.SetActive(false);

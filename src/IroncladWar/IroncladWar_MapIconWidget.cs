@@ -11,7 +11,7 @@ namespace IroncladWar
 
         public IW_MissionType Mission = null;
 
-        private IroncladWar_LobbyWidget.MissionTileState state = IroncladWar_LobbyWidget.MissionTileState.Disabled;
+        private IroncladWar_LobbyWidget.MissionTileState state = IroncladWar_LobbyWidget.MissionTileState.None;
         private bool isSelected = false;
         private bool animationsPending = false;
         //Start pos of the twn
@@ -87,7 +87,7 @@ namespace IroncladWar
 
 					IW_Creator iwManager = IW_Creator.Instance ();
 					// Each tutorial step allows only its own mission; any other enabled icon does
-					// nothing until the guide reaches Guide69FinalHint or later.
+					// nothing until the guide reaches guide95FifthMissionAward.
 					if (iwManager.GuideWidget.CurrentGuide == IroncladWar_GuideWidget.GuideName.Guide2SelectMission1 && mission == IW_MissionTypes.SecondTutorial) {
 
 						IW_Creator.Instance().LobbyWidget.SelectMission(this.Mission, this.transform);
@@ -115,9 +115,9 @@ namespace IroncladWar
 						
 						IW_Creator.Instance().LobbyWidget.SelectMission(this.Mission, this.transform);
 					} 
-                    // This relies on the GuideName enum order: every step from Guide69FinalHint on
+                    // This relies on the GuideName enum order: every step from guide95FifthMissionAward on
                     // lets any enabled mission be selected.
-                    if (iwManager.GuideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide69FinalHint)
+                    if (iwManager.GuideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.guide95FifthMissionAward)
                     {
                         IW_Creator.Instance().LobbyWidget.SelectMission(this.Mission, this.transform);
                     }

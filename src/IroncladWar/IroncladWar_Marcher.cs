@@ -738,7 +738,7 @@ public class IroncladWar_Marcher : MonoBehaviour
             DeployAnimation deployAnim = useAlternateDeployAnimation ? PrimaryCard.Marcher.AlternateDeployAnimation : PrimaryCard.Marcher.DeployAnimation;
             if (deployAnim != DeployAnimation.None)
             {
-                Transform idleFrame = cardType.GetIdleFrame(useAlternateDeployAnimation, useSwappedStorySprite);
+                Transform idleFrame = cardType.GetIdleFrame(useAlternateDeployAnimation, useSwappedStorySprite, Maybe.Nothing, Maybe.Nothing, 1f);
                 idleFrame.name = this.gameObject.name + "_preview";
                 _preview = idleFrame.gameObject;
                 _preview.transform.parent = IW_Creator.Instance().BattlefieldWidget.transform;
@@ -1248,7 +1248,7 @@ public class IroncladWar_Marcher : MonoBehaviour
         }
 
         if(battlefieldMirror.Mission==IW_MissionTypes.CharlestonSC && !FacesLeft && this.PrimaryCard.Suit==CardSuit.Infantry && entity.MarcherAspect.Control == StopOrGo.Go 
-           && _guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide69SendYourTroopsToWaterTower && _guideWidget._currentGuideTrans==null)
+           && _guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide93PraiseAndTellAnother && _guideWidget._currentGuideTrans==null)
         {
             if((newSquare.I==2 && newSquare.J==1) || (newSquare.I==4 && newSquare.J==2))//需要提示的坐标为water tower 的两个点儿。
             {

@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Xml.Serialization;
 using Impeller;
+using Vector3 = UnityEngine.Vector3;
 
 namespace IroncladWar
 {
@@ -542,7 +543,7 @@ namespace IroncladWar
                 continueLabelTwn.cancel();
 
                 if (restartMusicWhenExiting)
-                    IW_GameGlobal.MusicController.Play(battleMode.battlefieldMirror.Mission.Music, looping: true);
+                    IW_GameGlobal.MusicController.Play(battleMode.battlefieldMirror.Mission.Music, loop: true);
                 missionSummaryContinue();
 
                 if (afterClick != null)

@@ -1,6 +1,7 @@
 using UnityEngine;
 using System.Xml.Serialization;
 using Impeller;
+using Vector3 = UnityEngine.Vector3;
 
 namespace IroncladWar
 {

@@ -234,11 +234,11 @@ namespace IroncladWar
                 // Tutorial gating: the menu ignores clicks before the second turn of part 1, and
                 // within two guide step ranges of part 2. The same ranges gate the recycle button
                 // below.
-                if (_guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideTextType.P1SecondTurnStart) return;
-                if (_guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideTextType.P2SecondTurnStart &&
-                    _guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideTextType.P2ThirdTurnStart) return;
-                if (_guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideTextType.P2EleventhRound &&
-                    _guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideTextType.P2FifteenRoundAndDimMenu) return;
+                if (_guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideName.Guide13SelectManeuver) return;
+                if (_guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide22HowToPass &&
+                    _guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideName.Guide28SelectCarbineMusket) return;
+                if (_guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide32StopIronclad &&
+                    _guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideName.Guide37FinalHint) return;
 
                 requestPause();
                 escapeMenu.SetActive(true);
@@ -289,11 +289,11 @@ namespace IroncladWar
                 deckWidget.SkillButtons.SetActive(true);
                 UIEventListener.Get(recycleButton).onClick = delegate
                 {
-                    if (_guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideTextType.P1SecondTurnStart) return;
-                    if (_guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideTextType.P2SecondTurnStart &&
-                        _guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideTextType.P2ThirdTurnStart) return;
-                    if (_guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideTextType.P2EleventhRound &&
-                        _guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideTextType.P2FifteenRoundAndDimMenu) return;
+                    if (_guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideName.Guide13SelectManeuver) return;
+                    if (_guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide22HowToPass &&
+                        _guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideName.Guide28SelectCarbineMusket) return;
+                    if (_guideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide32StopIronclad &&
+                        _guideWidget.CurrentGuide < IroncladWar_GuideWidget.GuideName.Guide37FinalHint) return;
 
                     Sounds.UI.Click.All.PlayRandom();
                     // This is always card type index 1. No selection is read here.
@@ -446,7 +446,7 @@ namespace IroncladWar
         {
             // Some tutorials hide enemy stats. In that case there is no explosion, and the coins
             // start at the zero origin.
-            var hideVictoryExpAndPoints = battlefield.FixedGameInformation.GameMode == GameMode.Tutorial &&
+            var hideVictoryExpAndPoints = battlefield.FixedGameInformation.GameMode == GameMode.Campaign &&
                 battlefield.Mission.Tutorial.HasValue &&
                 !battlefield.Mission.Tutorial.Value.ShowEnemyStats;
 

@@ -1,5 +1,6 @@
 using Impeller;
 using UnityEngine;
+using Sprite = UnityEngine.Sprite;
 
 namespace IroncladWar
 {

@@ -2,8 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using Shared;
-using Shared.Extensions;
 using IroncladWar;
 
 namespace IroncladWar

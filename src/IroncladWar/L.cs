@@ -21,7 +21,7 @@ public static class L {
 	/// Returns the text unchanged for now; context is accepted so call sites already carry it for
 	/// later translation.
 	/// </summary>
-	public static string _(string text, string context = null) {
+	public static string _(this string text, string context = null) {
 		return text;
 	}
 }

@@ -2,6 +2,7 @@ using Impeller;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Vector3 = UnityEngine.Vector3;
 using Umeng;
 namespace IroncladWar
 {
