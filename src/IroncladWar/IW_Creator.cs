@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 namespace IroncladWar
@@ -60,6 +62,25 @@ namespace IroncladWar
 			return widget.GetComponent<T>();
 		}
 
+		/// <summary>Blank children of a prefab, standing for the ones its art holds.</summary>
+		private static T[] Placeholders<T>(Component parent, string name, int count) where T : Component
+		{
+			T[] children = new T[count];
+			for (int i = 0; i < count; i++)
+			{
+				GameObject child = GameObject.CreatePlaceholder(name + i);
+				child.transform.SetParent(parent.transform, false);
+				children[i] = child.GetComponent<T>();
+			}
+			return children;
+		}
+
+		/// <summary>Sets a value that the prefab holds in a field its class keeps to itself.</summary>
+		private static void SetPrefabValue(Component prefab, string field, object value)
+		{
+			prefab.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(prefab, value);
+		}
+
 		public void InstantiateGlobalConfig()
 		{
 			GlobalConfig = Create<IroncladWar_GlobalConfig>("GlobalConfig");
@@ -114,7 +135,23 @@ namespace IroncladWar
 
 		public void InstantiateLobbyWidget()
 		{
-			LobbyWidget = Create<IroncladWar_LobbyWidget>(IroncladWar_GlobalConfig.ResourceKey.LobbyWidget);
+			GameObject prefab = GlobalConfig.GetResourceSetValue<Transform>(IroncladWar_GlobalConfig.ResourcePath.UI, IroncladWar_GlobalConfig.ResourceKey.LobbyWidget).gameObject;
+			// The prefab's maps: one icon pivot a mission of the main campaign, eight missions a map,
+			// a button a map, and the frames the guide points at.
+			IroncladWar_LobbyWidget lobby = prefab.GetComponent<IroncladWar_LobbyWidget>();
+			lobby.MapIconPivots = Placeholders<Transform>(lobby, "MapIconPivot", 32);
+			lobby.BigMaps = new IroncladWar_LobbyWidget.BigMap[4];
+			lobby.ButtonMaps = new GameObject[4];
+			for (int i = 0; i < 4; i++)
+			{
+				lobby.BigMaps[i] = new IroncladWar_LobbyWidget.BigMap { MapIconPivotsIds = new[] { 8 * i, 8 * i + 1, 8 * i + 2, 8 * i + 3, 8 * i + 4, 8 * i + 5, 8 * i + 6, 8 * i + 7 } };
+				lobby.ButtonMaps[i] = Placeholders<UIButton>(lobby, "ButtonMap", 1)[0].gameObject;
+				lobby.ButtonMaps[i].name = "ButtonMap" + i;
+			}
+			lobby._framePivots = Placeholders<UISprite>(lobby, "FramePivot", 3).Select(sprite => sprite.transform).ToArray();
+			SetPrefabValue(lobby, "BasicAward", Placeholders<UILabel>(lobby, "BasicAward", 1));
+			SetPrefabValue(lobby, "GetAwardTimes", Placeholders<UILabel>(lobby, "GetAwardTimes", 1));
+			LobbyWidget = Create<IroncladWar_LobbyWidget>(prefab);
 		}
 
 		public void InstantiateDeckEditWidget()

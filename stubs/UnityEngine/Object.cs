@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: objects, game objects, components and behaviours.
 using System;
+using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 
@@ -77,7 +78,10 @@ namespace UnityEngine
 		{
 			foreach (var c in components)
 				if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-			return placeholder && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract ? AddComponent(type) : null;
+			if (!placeholder || !typeof(Component).IsAssignableFrom(type)) return null;
+			// An abstract type stands for the first concrete kind of it in its library.
+			if (type.IsAbstract) type = type.Assembly.GetTypes().Where(t => type.IsAssignableFrom(t) && !t.IsAbstract).OrderBy(t => t.Name).FirstOrDefault();
+			return type == null ? null : AddComponent(type);
 		}
 		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public T[] GetComponents<T>() { var l = new List<T>(); Collect(l, false, true, false); return l.ToArray(); }

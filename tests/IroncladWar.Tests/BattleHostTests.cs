@@ -10,34 +10,6 @@ namespace IroncladWar.Tests
 
 	public class BattleHostTests
 	{
-		static readonly object bootLock = new object();
-		static bool booted;
-
-		// What the start menu loads before any battle: the widgets the rules read, the type tables,
-		// the profile and the wire surrogates.
-		static void Boot()
-		{
-			lock (bootLock)
-			{
-				if (booted) return;
-				booted = true;
-				Global.Platform = new IW_UnityPlatform();
-				IW_GameGlobal.CurrentProfile = new IW_Profile();
-				var creator = new UnityEngine.GameObject("UI Root").AddComponent<IW_Creator>();
-				creator.InstantiateGlobalConfig();
-				creator.InstantiateGuideWidget();
-				IW_CardTypes.Load();
-				IW_MissionTypes.Load();
-				IW_CampaignTypes.Load();
-				IW_AuraTypes.Load();
-				IW_TrapTypes.Load();
-				IW_AchievementTypes.Load();
-				IW_UnlockChallengeTypes.Load();
-				typeof(IroncladWar_StartMenuWidget).GetMethod("AddAllTypesSurrogateToTypeModel", BindingFlags.NonPublic | BindingFlags.Instance)
-					.Invoke(RuntimeHelpers.GetUninitializedObject(typeof(IroncladWar_StartMenuWidget)), null);
-			}
-		}
-
 		readonly IW_MissionType mission;
 		readonly IW_LobbyChannelHandler lobby;
 		readonly List<IW_BattleClientMessage> received = new List<IW_BattleClientMessage>();
@@ -49,7 +21,7 @@ namespace IroncladWar.Tests
 		// configuration. The client gets every message cloned, as the offline proxy does.
 		public BattleHostTests()
 		{
-			Boot();
+			TestGame.Boot();
 			var me = SteamID.CurrentPlayer;
 			var lobbyMessages = new List<IW_LobbyClientMessage>();
 			var client = new IW_ClientProxy(me, m =>

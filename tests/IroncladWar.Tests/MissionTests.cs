@@ -9,24 +9,10 @@ namespace IroncladWar.Tests
 
 	public class MissionTests
 	{
-		// The type tables register once per process, so this goes through the battle tests' boot.
-		// A campaign's unlock check reads the current profile, kept here out of the user's folder.
-		static void Boot()
-		{
-			typeof(BattleHostTests).GetMethod("Boot", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
-			lock (typeof(MissionTests))
-			{
-				if (IW_GameGlobal.CurrentProfile != null) return;
-				if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH")))
-					Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "ironcladwar-tests"));
-				IW_GameGlobal.CurrentProfile = new IW_Profile();
-			}
-		}
-
 		[Fact]
 		public void LoadRegistersEachCampaignMissionOnceWithItsOpponent()
 		{
-			Boot();
+			TestGame.Boot();
 			var listed = IW_Archetypes.GetByType<IW_CampaignType>().SelectMany(campaign => campaign.Missions).ToList();
 			var registered = IW_Archetypes.GetByType<IW_MissionType>();
 			Assert.Equal(52, listed.Count);
@@ -47,7 +33,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void CampaignMissionsUnlockInOrderAsTheProfileRecordsThemBeaten()
 		{
-			Boot();
+			TestGame.Boot();
 			var missions = IW_CampaignTypes.Main.Missions;
 			var slot = new IW_Profile.ProfileSlot();
 			for (int beaten = 0; beaten < missions.Length; beaten++)
