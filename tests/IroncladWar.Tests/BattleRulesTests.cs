@@ -8,20 +8,6 @@ namespace IroncladWar.Tests
 
 	public class BattleRulesTests
 	{
-		// A two-player skirmish launched as the lobby launches one; the battle handler owns the
-		// battlefield and keeps it private, so it is read by its type.
-		static IW_Battlefield NewBattlefield()
-		{
-			TestGame.Boot();
-			var mission = new IW_MissionType();
-			var clients = new List<IW_LobbyClientInfo> { IW_LobbyClientInfo.NewHumanPlayer(1, new SteamID(1), true), IW_LobbyClientInfo.NewHumanPlayer(2, new SteamID(2), false) };
-			clients[0].Team = TeamChoice.LeftTeam;
-			clients[1].Team = TeamChoice.RightTeam;
-			var handler = new IW_BattleChannelHandler(new IW_BattleChannelHandler.LaunchParameters { GameInfo = new IW_LobbyGameInfo(mission, GameMode.Skirmish), LobbyClients = clients });
-			var field = typeof(IW_BattleChannelHandler).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Single(f => f.FieldType == typeof(IW_Battlefield));
-			return (IW_Battlefield)field.GetValue(handler);
-		}
-
 		static IW_Entity Deploy(IW_Battlefield battlefield, int playerID, Index2 square, int health, int damage)
 		{
 			var card = new IW_CardType { Suit = CardSuit.Infantry };
@@ -42,7 +28,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void AttackDamagesHealsAndSparesItsOwnTeam()
 		{
-			var battlefield = NewBattlefield();
+			var battlefield = TestGame.NewBattlefield();
 			var unit = Deploy(battlefield, 1, new Index2(2, 1), 3, 1);
 			Hit(battlefield, new Index2(2, 1), 2);
 			Assert.Equal(1, unit.MarcherAspect.CurrentHealth);
@@ -56,7 +42,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void ArmorAuraDeflectsSingleDamageHitsForOneTurn()
 		{
-			var battlefield = NewBattlefield();
+			var battlefield = TestGame.NewBattlefield();
 			var unit = Deploy(battlefield, 1, new Index2(2, 2), 3, 1);
 			Hit(battlefield, new Index2(2, 2), 0, false, IW_AuraTypes.AddArmor);
 			Assert.True(unit.MarcherAspect.Armored);
@@ -73,7 +59,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void DamageBonusAuraRaisesDamageThroughTheNextAttackPhase()
 		{
-			var battlefield = NewBattlefield();
+			var battlefield = TestGame.NewBattlefield();
 			var unit = Deploy(battlefield, 1, new Index2(3, 0), 2, 1);
 			Hit(battlefield, new Index2(3, 0), 0, false, IW_AuraTypes.JagerDamageBonus);
 			Assert.Equal(2, unit.MarcherAspect.EffectiveDamage);
@@ -96,7 +82,7 @@ namespace IroncladWar.Tests
 			Assert.Equal(new Index2(1, 0), shuffled[0]);
 			Assert.Equal(new[] { -1, 1 }, shuffled.Skip(1).Select(o => o.J).OrderBy(j => j));
 
-			var battlefield = NewBattlefield();
+			var battlefield = TestGame.NewBattlefield();
 			var target = Deploy(battlefield, 1, new Index2(3, 1), 2, 1);
 			var attacker = Deploy(battlefield, 2, new Index2(4, 1), 2, 1);
 			Assert.Equal(new[] { target }, battlefield.GetAttackTargets(attacker));

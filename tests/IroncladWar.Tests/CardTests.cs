@@ -9,18 +9,6 @@ namespace IroncladWar.Tests
 
 	public class CardTests
 	{
-		static IW_Battlefield NewBattlefield()
-		{
-			TestGame.Boot();
-			var mission = new IW_MissionType();
-			var clients = new List<IW_LobbyClientInfo> { IW_LobbyClientInfo.NewHumanPlayer(1, new SteamID(1), true), IW_LobbyClientInfo.NewHumanPlayer(2, new SteamID(2), false) };
-			clients[0].Team = TeamChoice.LeftTeam;
-			clients[1].Team = TeamChoice.RightTeam;
-			var handler = new IW_BattleChannelHandler(new IW_BattleChannelHandler.LaunchParameters { GameInfo = new IW_LobbyGameInfo(mission, GameMode.Skirmish), LobbyClients = clients });
-			// The battlefield the handler owns and reports on.
-			return (IW_Battlefield)typeof(IW_BattleChannelHandler).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Single(f => f.FieldType == typeof(IW_Battlefield)).GetValue(handler);
-		}
-
 		// Runs the action the battlefield takes for a played card of this suit.
 		static bool Play(IW_Battlefield battlefield, IW_CardType card, params IW_IBattlefieldTarget[] targets)
 		{
@@ -54,7 +42,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void DeployCardPutsItsUnitOnTheGrid()
 		{
-			var battlefield = NewBattlefield();
+			var battlefield = TestGame.NewBattlefield();
 			var square = new Index2(0, 1);
 			Assert.True(Play(battlefield, IW_CardTypes.LightChassis, new IW_BattlefieldTargetSquare(square)));
 			var unit = battlefield.GetSquare(square).Value.Item.Value;
@@ -66,7 +54,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void PartCardEquipsAFriendlyIronclad()
 		{
-			var battlefield = NewBattlefield();
+			var battlefield = TestGame.NewBattlefield();
 			Assert.True(Play(battlefield, IW_CardTypes.PrototypeChassis, new IW_BattlefieldTargetSquare(new Index2(0, 2))));
 			var unit = battlefield.GetSquare(new Index2(0, 2)).Value.Item.Value;
 			var target = IW_CardTypes.Revolver.TargetEnumerators[0](IW_CardTypes.Revolver, battlefield, battlefield.Players[1], new IW_IBattlefieldTarget[0]).Single();

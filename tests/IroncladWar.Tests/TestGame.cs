@@ -6,8 +6,10 @@ using Xunit;
 namespace IroncladWar.Tests
 {
 	using System;
+	using System.Collections.Generic;
 	using System.Diagnostics;
 	using System.IO;
+	using System.Linq;
 	using System.Reflection;
 	using System.Runtime.CompilerServices;
 	using Impeller;
@@ -72,6 +74,20 @@ namespace IroncladWar.Tests
 			IW_UnlockChallengeTypes.Load();
 			typeof(IroncladWar_StartMenuWidget).GetMethod("AddAllTypesSurrogateToTypeModel", BindingFlags.NonPublic | BindingFlags.Instance)
 				.Invoke(RuntimeHelpers.GetUninitializedObject(typeof(IroncladWar_StartMenuWidget)), null);
+		}
+
+		/// <summary>
+		/// The battlefield of a two-player skirmish launched as the lobby launches one; the battle
+		/// handler owns it and keeps it private, so it is read by its type.
+		/// </summary>
+		public static IW_Battlefield NewBattlefield()
+		{
+			Boot();
+			var clients = new List<IW_LobbyClientInfo> { IW_LobbyClientInfo.NewHumanPlayer(1, new SteamID(1), true), IW_LobbyClientInfo.NewHumanPlayer(2, new SteamID(2), false) };
+			clients[0].Team = TeamChoice.LeftTeam;
+			clients[1].Team = TeamChoice.RightTeam;
+			var handler = new IW_BattleChannelHandler(new IW_BattleChannelHandler.LaunchParameters { GameInfo = new IW_LobbyGameInfo(new IW_MissionType(), GameMode.Skirmish), LobbyClients = clients });
+			return (IW_Battlefield)typeof(IW_BattleChannelHandler).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Single(f => f.FieldType == typeof(IW_Battlefield)).GetValue(handler);
 		}
 
 		/// <summary>The profile a run left in saveFolder, read as the program's start reads it.</summary>
