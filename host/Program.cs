@@ -103,7 +103,7 @@ namespace Host
 		static string Show()
 		{
 			var text = new StringBuilder();
-			foreach (var (go, path) in Active())
+			foreach (var (go, path) in Shown())
 			{
 				var label = go.GetComponents<UILabel>().FirstOrDefault(l => l.enabled && !string.IsNullOrEmpty(l.text));
 				bool tappable = Tappable(go);
@@ -121,11 +121,22 @@ namespace Host
 			return go.GetComponents<UIEventListener>().Length + go.GetComponents<UIButton>().Length + go.GetComponents<UIToggle>().Length > 0;
 		}
 
-		/// <summary>The active object of that name or path suffix ("Parent/Child"), depth first; one that can be tapped comes first.</summary>
+		/// <summary>The active object of that name or path suffix ("Parent/Child"), as show names it, depth first; one that can be tapped comes first.</summary>
 		static GameObject FindActive(string name)
 		{
-			var matches = Active().Where(p => p.path == name || p.path.EndsWith("/" + name)).Select(p => p.go).ToList();
+			var matches = Shown().Where(p => p.path == name || p.path.EndsWith("/" + name)).Select(p => p.go).ToList();
 			return matches.FirstOrDefault(Tappable) ?? matches.FirstOrDefault();
+		}
+
+		/// <summary>The active objects by path; the k-th object of one path is named PATH#k.</summary>
+		static IEnumerable<(GameObject go, string path)> Shown()
+		{
+			var seen = new Dictionary<string, int>();
+			foreach (var (go, path) in Active())
+			{
+				seen[path] = seen.TryGetValue(path, out var count) ? count + 1 : 1;
+				yield return (go, seen[path] > 1 ? path + "#" + seen[path] : path);
+			}
 		}
 
 		static IEnumerable<(GameObject go, string path)> Active()

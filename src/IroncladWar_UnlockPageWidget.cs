@@ -130,6 +130,8 @@ public class IroncladWar_UnlockPageWidget : MonoBehaviour
     {
         _unlockCount = 0;
         Settings = settings;
+        Title.text = settings.Title;
+        Description.text = settings.Description;
         this.onPageComplete = onPageComplete;
         this.cardUnlockWidget = cardUnlockWidget;
 

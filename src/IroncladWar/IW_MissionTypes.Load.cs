@@ -61,7 +61,9 @@ namespace IroncladWar
 
 			// The guide's two battles: fixed decks, in the order its steps pick cards from the hand.
 			SecondTutorial.Description = L._("Deploy an ironclad, maneuver it and repair it.");
-			SecondTutorial.Tutorial = new IW_MissionType.TutorialSettings { PlayerDeck = new[] { C.PrototypeChassis, C.Maneuver, C.PrototypeChassis, C.PrototypeChassis, C.Repair, C.Maneuver, C.Repair, C.PrototypeChassis } };
+			// The whole hand is dealt at once (the last drawn first): the guide points at slot 0's chassis, slot 1's
+			// maneuver and slot 4's repair; the one card drawn later never pushes the repair out of the hand.
+			SecondTutorial.Tutorial = new IW_MissionType.TutorialSettings { PlayerDeck = new[] { C.Repair, C.PrototypeChassis, C.PrototypeChassis, C.Maneuver, C.PrototypeChassis, C.PrototypeChassis }, StartingHandSize = 5 };
 			ThirdTutorial.Description = L._("Arm an ironclad, stop it out of the enemy's range and send it on.");
 			ThirdTutorial.Tutorial = new IW_MissionType.TutorialSettings { PlayerDeck = new[] { C.LightChassis, C.CarbineMusket, C.LightChassis, C.CarbineMusket, C.Repair, C.LightChassis, C.Maneuver, C.CarbineMusket } };
 			ThirdTutorial.CampaignSettings.StartingUnits[new Index2(4, 1)] = new IW_MissionType.StartingUnit(TeamChoice.RightTeam, StopOrGo.Stop, C.PropHeavyWreckage, Maybe.Nothing);

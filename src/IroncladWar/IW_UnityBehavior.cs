@@ -39,9 +39,8 @@ namespace IroncladWar
             // We set the intial volume before we initialize normal sounds because we don't want to
             // immediately overwrite the player's settings with our default ones.
             IW_GameGlobal.SoundController = new IW_SoundController(this._backgroundSource);
-            // Copies the music source's inspector volume into the sound controller right after
-            // creating it, before any other sounds are set up.
-            IW_GameGlobal.SoundController.Volumn = this._musicSource.volume;
+            // The sound controller's loops follow the saved music volume, as VolumeOn sets it.
+            IW_GameGlobal.SoundController.Volumn = IW_GameGlobal.Settings.MusicVolume;
 
             // Created last so the title state can rely on the platform, sources and settings
             // above.

@@ -36,6 +36,8 @@ public class UIToggle : UIWidgetContainer
 {
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 	[SerializeField] bool mValue;
+	// Toggles of one group (not 0) in the same parent are a radio group: one stays on.
+	public int group;
 	public bool value
 	{
 		get => mValue;
@@ -120,16 +122,28 @@ public static class NGUIInput
 	public static bool Tap(GameObject go)
 	{
 		if (!go.activeInHierarchy) return false;
+		// A part with no handler of its own (a label, a sprite) passes the touch to the one it lies on.
+		while (go.transform.parent != null && Find<UIEventListener>(go) == null && Find<UIButton>(go) == null && Find<UIToggle>(go) == null) go = go.transform.parent.gameObject;
 		var button = Find<UIButton>(go);
 		if (button != null && !button.isEnabled) return false;
+		// A disabled collider takes no touch.
+		var collider = Find<Collider>(go);
+		if (collider != null && !collider.enabled) return false;
 		var listener = Find<UIEventListener>(go);
 		var toggle = Find<UIToggle>(go);
 		if (listener == null && button == null && toggle == null) return false;
+		// The toggle (the prefab's own component) takes the click before listeners added later.
+		if (toggle != null && (toggle.group == 0 || !toggle.value))
+		{
+			toggle.value = !toggle.value;
+			if (toggle.group != 0)
+				foreach (var other in go.transform.parent.GetComponentsInChildren<UIToggle>(true))
+					if (other != toggle && other.group == toggle.group) other.value = false;
+		}
 		listener?.onPress?.Invoke(go, true);
 		listener?.onPress?.Invoke(go, false);
 		listener?.onClick?.Invoke(go);
 		if (button != null) EventDelegate.Execute(button.onClick);
-		if (toggle != null) toggle.value = !toggle.value;
 		return true;
 	}
 
@@ -138,6 +152,8 @@ public static class NGUIInput
 		var listener = go.activeInHierarchy ? Find<UIEventListener>(go) : null;
 		if (listener == null) return false;
 		listener.onDragStart?.Invoke(go);
+		// The pointer moves with the drag.
+		Input.MovePointer(new Vector3(delta.x, delta.y, 0f));
 		listener.onDrag?.Invoke(go, delta);
 		listener.onDragEnd?.Invoke(go);
 		return true;

@@ -323,6 +323,7 @@ namespace UnityEngine
 			down = nextDown;
 			up = nextUp;
 		}
+		internal static void MovePointer(Vector3 delta) { mousePosition += delta; }
 		internal static void EndFrame() { down = up = false; }
 		internal static void Reset() { pending = down = up = false; mousePosition = Vector3.zero; }
 	}

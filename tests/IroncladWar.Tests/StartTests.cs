@@ -11,7 +11,7 @@ namespace IroncladWar.Tests
 			string screens = TestGame.Play(TestGame.NewSaveFolder(), "wait 8", "show", "tap _backgroundBoxCollider", "wait 3", "show");
 			string[] parts = screens.Split("LobbyWidget", 2);
 			Assert.Contains("_startMenuWidget/_tip \"", parts[0]);
-			Assert.Contains("_startMissionButton", parts[1]);
+			Assert.Contains("_campaignButton", parts[1]);
 			Assert.Contains("MapIconPivot0/", parts[1]);
 		}
 

@@ -1,0 +1,45 @@
+namespace IroncladWar.Tests
+{
+	using System.IO;
+	using System.Linq;
+	using Xunit;
+
+	public class GuideTests
+	{
+		[Fact]
+		public void TheGuideLeadsThroughTheFirstStepsAndItsStepSurvivesARestart()
+		{
+			string save = TestGame.NewSaveFolder();
+			string screens = TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "show", "tap GuideBg", "wait 1", "show",
+				"tap GuideWidget/UI_MapIconButton(Clone)", "wait 2", "tap _startMissionButton", "wait 3", "tap MissionStoryBack", "wait 5", "show" }).ToArray());
+			int welcome = screens.IndexOf("GuideWidget/GuideBg [tap]");
+			int firstMission = screens.IndexOf("GuideWidget/UI_MapIconButton(Clone) [tap]");
+			int firstCard = screens.IndexOf("GuideWidget/UI_Card(Clone)/_chassis/name \"Prototype Chassis\"");
+			Assert.True(welcome >= 0 && welcome < firstMission && firstMission < firstCard, screens);
+
+			// As the program saves it once the first tutorial is won.
+			IW_Profile won = TestGame.SavedProfile(save);
+			won.Slot.UnlockCards(IW_MissionTypes.SecondTutorial, CardUnlockEvent.BeatMission);
+			won.Slot.guid = IroncladWar_GuideWidget.GuideName.Guide19PraiseRepairSuccess;
+			won.Save();
+			TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "tap NewGamerGiftWidget/exitButton", "wait 2" }).ToArray());
+			Assert.Equal(IroncladWar_GuideWidget.GuideName.Guide19FirstMissionAward, TestGame.SavedProfile(save).Slot.guid);
+			string next = TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "tap GuideWidget/UI_MapIconButton(Clone)", "wait 2", "show" }).ToArray());
+			Assert.Contains("_missionName \"Third Tutorial\"", next);
+		}
+
+		[Fact]
+		public void SoundOffInThePauseMenuIsSavedAndReadBackAtTheNextStart()
+		{
+			string save = TestGame.NewSaveFolder();
+			TestGame.Play(save, TestGame.ToLobby);
+			IW_Profile pastTheGuide = TestGame.SavedProfile(save);
+			pastTheGuide.Slot.guid = IroncladWar_GuideWidget.GuideName.guide95FifthMissionAward;
+			pastTheGuide.Save();
+			string[] toPauseMenu = TestGame.ToLobby.Concat(new[] { "tap MapIconPivot0/UI_MapIconButton(Clone)", "wait 2", "tap _startMissionButton", "wait 3", "tap menuButton", "wait 1" }).ToArray();
+			TestGame.Play(save, toPauseMenu.Append("tap soundButton").ToArray());
+			Assert.Contains("SoundVolume = 0", File.ReadAllText(Path.Combine(save, "config.txt")));
+			Assert.Contains("soundLabel \"声音：关\"", TestGame.Play(save, toPauseMenu.Append("show").ToArray()));
+		}
+	}
+}
