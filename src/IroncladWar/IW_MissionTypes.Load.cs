@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Impeller;
 using AI = IroncladWar.IW_ArtificialPlayerConfigurations;
 using Bg = IroncladWar.IroncladWar_GlobalConfig.ResourceKey;
@@ -64,19 +65,39 @@ namespace IroncladWar
 			// The whole hand is dealt at once (the last drawn first): the guide points at slot 0's chassis, slot 1's
 			// maneuver and slot 4's repair; the one card drawn later never pushes the repair out of the hand.
 			SecondTutorial.Tutorial = new IW_MissionType.TutorialSettings { PlayerDeck = new[] { C.Repair, C.PrototypeChassis, C.PrototypeChassis, C.Maneuver, C.PrototypeChassis, C.PrototypeChassis }, StartingHandSize = 5 };
+			// Riflemen stand in the lane the guide maneuvers into: their shots are what the repair mends, and the ironclad tramples them.
+			SecondTutorial.CampaignSettings.StartingUnits[new Index2(6, 3)] = new IW_MissionType.StartingUnit(TeamChoice.RightTeam, StopOrGo.Stop, C.VeteranRiflemen, Maybe.Nothing);
+			// The guide leads one ironclad across; its point wins.
+			SecondTutorial.CampaignSettings.NormalVictoryPointGoal = 1;
 			ThirdTutorial.Description = L._("Arm an ironclad, stop it out of the enemy's range and send it on.");
 			ThirdTutorial.Tutorial = new IW_MissionType.TutorialSettings { PlayerDeck = new[] { C.LightChassis, C.CarbineMusket, C.LightChassis, C.CarbineMusket, C.Repair, C.LightChassis, C.Maneuver, C.CarbineMusket } };
 			ThirdTutorial.CampaignSettings.StartingUnits[new Index2(4, 1)] = new IW_MissionType.StartingUnit(TeamChoice.RightTeam, StopOrGo.Stop, C.PropHeavyWreckage, Maybe.Nothing);
 			ThirdTutorial.CampaignSettings.StartingUnits[new Index2(7, 1)] = new IW_MissionType.StartingUnit(TeamChoice.RightTeam, StopOrGo.Stop, C.PropHeavyWreckage, Maybe.Nothing);
 			ThirdTutorial.CampaignSettings.OnMissionStart = IW_MissionTypesDelegates.ThirdTutorial_CampaignSettings_OnMissionStart;
+			foreach (IW_MissionType tutorial in new[] { SecondTutorial, ThirdTutorial })
+			{
+				tutorial.Tutorial.Value.DetectFailure = IW_MissionType.DetectFailure_NoVictoryInHandOrOnField;
+				tutorial.Tutorial.Value.HintToShowUponFailure = L._("Keep an ironclad going until it crosses the battlefield.");
+			}
 			// The flag and the mortars the guide describes, where its scout and riflemen stop.
 			SwampVA.CampaignSettings.StartingTraps[new Index2(2, 1)] = IW_TrapTypes.Flag;
 			CharlestonSC.CampaignSettings.StartingTraps[new Index2(2, 1)] = IW_TrapTypes.Mortar;
 			CharlestonSC.CampaignSettings.StartingTraps[new Index2(4, 2)] = IW_TrapTypes.Mortar;
+			// The opponent's rockets, automatons and maneuvers all need its Warehouse Sentry on the field.
+			foreach (IW_MissionType savannah in new[] { SavannahGA, NewGamePlus_SavannahGA })
+			{
+				savannah.CampaignSettings.StartingUnits[new Index2(8, 1)] = new IW_MissionType.StartingUnit(TeamChoice.RightTeam, StopOrGo.Stop, C.WarehouseSentry, Maybe.Nothing);
+			}
 			// The newcomer gift after each guided mission: two of the card the next one unlocks.
 			for (int i = 0; i < 5; i++)
 			{
 				filled[i].Value.GiftCard = U(filled[i + 1].Value.CardUnlockConfig[0].Card, 2);
+			}
+			// After them, a lost Main mission offers two of the card it unlocks, for coins.
+			foreach (IW_MissionType mission in filled.Skip(5).Select(entry => entry.Value))
+			{
+				mission.HaveRMBGift = true;
+				mission.GiftCard = U(mission.CardUnlockConfig[0].Card, 2);
 			}
 
 			SwampVA.GetNextBackgroundEffect = IW_MissionTypesDelegates.SwampVA_GetNextBackgroundEffect;

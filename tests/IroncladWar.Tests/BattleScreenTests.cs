@@ -11,16 +11,8 @@ namespace IroncladWar.Tests
 		// deck of their units that cost at most the 3 AP a battle starts with: any card drawn deploys on a row.
 		static string PastTheTutorial()
 		{
-			string save = TestGame.NewSaveFolder();
-			TestGame.Play(save, TestGame.ToLobby);
-			IW_Profile profile = TestGame.SavedProfile(save);
-			foreach (var mission in IW_CampaignTypes.Main.Missions.Take(10)) profile.Slot.UnlockCards(mission, CardUnlockEvent.BeatMission);
-			profile.Slot.guid = IroncladWar_GuideWidget.GuideName.guide95FifthMissionAward;
-			profile.Slot.SelectedDeck = profile.Slot.CreateDeck();
 			var cards = new[] { C.PrototypeChassis, C.LightChassis, C.IndustrialChassis, C.Scout, C.InexperiencedRiflemen }.SelectMany(card => Enumerable.Repeat(card, 4));
-			profile.Slot.UpdateDeck(profile.Slot.SelectedDeck.Value, new IW_Deck { Name = "Units", Cards = cards.ToList() });
-			profile.Save();
-			return save;
+			return TestGame.PastTheTutorial(missionsBeaten: 10, selectedDeck: new IW_Deck { Name = "Units", Cards = cards.ToList() });
 		}
 
 		// From the start to the battle, past the mission's intro.

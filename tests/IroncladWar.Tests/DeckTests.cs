@@ -12,26 +12,10 @@ namespace IroncladWar.Tests
 		static readonly string[] ToNewDeck = TestGame.ToLobby.Concat(new[] { "tap DeckListButton", "wait 2", "tap _createButton", "wait 2" }).ToArray();
 
 		/// <summary>A player who has played the campaign's first five missions through the guide, as the program saves it.</summary>
-		static string PastTheTutorial(IW_Deck selectedDeck = null)
-		{
-			string save = TestGame.NewSaveFolder();
-			TestGame.Play(save, TestGame.ToLobby);
-			IW_Profile profile = TestGame.SavedProfile(save);
-			foreach (var mission in IW_CampaignTypes.Main.Missions.Take(5)) profile.Slot.UnlockCards(mission, CardUnlockEvent.BeatMission);
-			profile.Slot.guid = IroncladWar_GuideWidget.GuideName.guide95FifthMissionAward;
-			if (selectedDeck != null)
-			{
-				profile.Slot.SelectedDeck = profile.Slot.CreateDeck();
-				profile.Slot.UpdateDeck(profile.Slot.SelectedDeck.Value, selectedDeck);
-			}
-			profile.Save();
-			return save;
-		}
-
 		[Fact]
 		public void ADeckCreatedSwipedFullAndSavedIsInTheReloadedProfileAndSelected()
 		{
-			string save = PastTheTutorial();
+			string save = TestGame.PastTheTutorial();
 			// Swipe right on the listed cards, in the editor's order, up to the copies owned, until the deck is full.
 			var swipes = new List<string>();
 			int left = IW_GameConstants.RequiredDeckSize, widget = 0;
@@ -57,7 +41,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void AnInvalidDecksSaveAsksWithItsReasonAndContinuingToEditSavesNothing()
 		{
-			string save = PastTheTutorial();
+			string save = TestGame.PastTheTutorial();
 			string screens = TestGame.Play(save, ToNewDeck.Concat(new[] { "drag CardQuantityWidget(001) 60 0", "tap _saveDeckButton", "wait 1", "show", "tap _buttonCancel", "wait 1", "tap _discardChangesButton", "wait 2" }).ToArray());
 			Assert.Contains(string.Format("卡牌缺少 {0} 张卡牌。", IW_GameConstants.RequiredDeckSize - 1), screens);
 			Assert.Empty(TestGame.SavedProfile(save).Slot.GetDecks());
@@ -66,7 +50,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void RenameDuplicateAndDeleteThenExitClearsAnInvalidSelection()
 		{
-			string save = PastTheTutorial(new IW_Deck { Name = "Old", Cards = { IW_CardTypes.PrototypeChassis } });
+			string save = TestGame.PastTheTutorial(selectedDeck: new IW_Deck { Name = "Old", Cards = { IW_CardTypes.PrototypeChassis } });
 			string screens = TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "tap DeckListButton", "wait 2", "tap RenameButton", "type Iron Fist", "wait 1", "tap DuplicateButton", "wait 1", "show", "tap UI_Deck(Clone)/DeleteButton", "wait 1", "tap _exitButton", "wait 2" }).ToArray());
 			Assert.Contains("DeckName [tap] \"Iron Fist (Copy)\"", screens);
 			IW_Profile profile = TestGame.SavedProfile(save);
@@ -77,7 +61,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void TappingACardOpensItsDetailsAndBackClosesThem()
 		{
-			string screens = TestGame.Play(PastTheTutorial(), ToNewDeck.Concat(new[] { "tap CardQuantityWidget(001)", "wait 1", "show", "tap CardDetailWidget/_back", "wait 1", "show" }).ToArray());
+			string screens = TestGame.Play(TestGame.PastTheTutorial(), ToNewDeck.Concat(new[] { "tap CardQuantityWidget(001)", "wait 1", "show", "tap CardDetailWidget/_back", "wait 1", "show" }).ToArray());
 			// Shown open on the first screen only.
 			Assert.Single(Regex.Matches(screens, "CardDetailWidget/_back"));
 			Assert.Contains("CardDetailWidget/_description1", screens);

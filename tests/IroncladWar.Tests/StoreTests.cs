@@ -7,19 +7,6 @@ namespace IroncladWar.Tests
 
 	public class StoreTests
 	{
-		/// <summary>A player who has beaten the guided missions, saved as the program saves wins and guide steps.</summary>
-		static string PastTheTutorial(int coins, Guide guide = Guide.guide95FifthMissionAward)
-		{
-			string save = TestGame.NewSaveFolder();
-			TestGame.Play(save, TestGame.ToLobby);
-			IW_Profile profile = TestGame.SavedProfile(save);
-			for (int i = 0; i < 5; i++) profile.Slot.UnlockCards(IW_CampaignTypes.Main.Missions[i], CardUnlockEvent.BeatMission);
-			profile.Slot.guid = guide;
-			profile.Slot.totalCoin["coin"] = coins;
-			profile.Save();
-			return save;
-		}
-
 		static string[] FromLobby(params string[] commands)
 		{
 			return TestGame.ToLobby.Concat(commands).ToArray();
@@ -28,7 +15,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void PacksAreBoughtWithCoinsAndRefusedWithoutThem()
 		{
-			string save = PastTheTutorial(1000);
+			string save = TestGame.PastTheTutorial(coins: 1000);
 			int owned = TestGame.SavedProfile(save).Slot.UnlockInfo.Count;
 			string screens = TestGame.Play(save, FromLobby("tap StoreButton", "wait 2", "tap _buttonBuy8", "wait 1", "tap Dialog/_buttonSure", "wait 11", "show",
 				"tap _unlockPage", "wait 1", "tap _buttonBuy1", "wait 1", "tap Dialog/_buttonSure", "wait 2", "show",
@@ -46,7 +33,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void ACardIsCompletedWithCoins()
 		{
-			string save = PastTheTutorial(1000);
+			string save = TestGame.PastTheTutorial(coins: 1000);
 			Assert.Equal(2, TestGame.SavedProfile(save).Slot.UnlockInfo[IW_CardTypes.Maneuver]);
 			string screens = TestGame.Play(save, FromLobby("tap StoreButton", "wait 2", "tap Tab1/TabButton", "wait 1", "tap _completeButton", "wait 1",
 				"tap _minusButton", "show", "tap _sureButton", "wait 3", "tap _unlockPage", "wait 1"));
@@ -82,7 +69,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void ARecommendedDeckIsBoughtAndUsed()
 		{
-			string save = PastTheTutorial(1000);
+			string save = TestGame.PastTheTutorial(coins: 1000);
 			IW_Profile profile = TestGame.SavedProfile(save);
 			// A player without the card the sixth mission's deck adds.
 			profile.Slot.UnlockInfo.Remove(IW_CardTypes.CarbineMusket);
@@ -102,7 +89,7 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void TheGiftAfterTheTutorialIsTakenOnce()
 		{
-			string save = PastTheTutorial(1000, Guide.Guide94FifthMissionComplete);
+			string save = TestGame.PastTheTutorial(coins: 1000, guide: Guide.Guide94FifthMissionComplete);
 			string screens = TestGame.Play(save, FromLobby("wait 2", "show", "tap drawButton", "wait 3", "tap _unlockPage", "wait 1"));
 			Assert.Contains("NewGamerGiftWidget/cardCoin1/CardCount \"X2\"", screens);
 			Assert.Contains("NewGamerGiftWidget/cardCoin1/Coin/CoinCount \"X300\"", screens);
@@ -112,6 +99,19 @@ namespace IroncladWar.Tests
 			Assert.Contains(IW_MissionTypes.CharlestonSC, saved.Slot.MissionAndGetGift);
 			Assert.DoesNotContain("NewGamerGiftWidget", TestGame.Play(save, FromLobby("wait 2", "show")));
 			Assert.Equal(1300, TestGame.SavedProfile(save).Slot.totalCoin["coin"]);
+		}
+
+		[Fact]
+		public void TheGiftAfterALostMissionIsBoughtWithCoinsOnce()
+		{
+			var units = new[] { IW_CardTypes.PrototypeChassis, IW_CardTypes.LightChassis, IW_CardTypes.Scout, IW_CardTypes.InexperiencedRiflemen, IW_CardTypes.ArmorChassis }.SelectMany(card => Enumerable.Repeat(card, 4));
+			string save = TestGame.PastTheTutorial(missionsBeaten: 6, coins: 1000, selectedDeck: new IW_Deck { Name = "Units", Cards = units.ToList() });
+			// Talladega, lost by waiting while its opponent plays; its gift is offered on the loss screen.
+			string screens = TestGame.Play(save, FromLobby("tap MapIconPivot6/UI_MapIconButton(Clone)", "wait 2", "tap _startMissionButton", "wait 3", "tap MissionStoryBack", "wait 300", "show", "tap GiftWidget/drawButton", "wait 3", "tap _unlockPage", "wait 1"));
+			Assert.Contains("GiftWidget/drawButton", screens);
+			IW_Profile saved = TestGame.SavedProfile(save);
+			Assert.Contains(IW_MissionTypes.TalladegaAL, saved.Slot.MissionAndGetGift);
+			Assert.Equal(2, saved.Slot.UnlockInfo[IW_MissionTypes.TalladegaAL.GiftCard.Value.Card]);
 		}
 	}
 }

@@ -90,6 +90,26 @@ namespace IroncladWar.Tests
 			return (IW_Battlefield)typeof(IW_BattleChannelHandler).GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Single(f => f.FieldType == typeof(IW_Battlefield)).GetValue(handler);
 		}
 
+		/// <summary>
+		/// A new player's save folder, saved as the program saves it once the guided missions and
+		/// these Main missions are beaten: their cards unlocked, the guide at its last step.
+		/// </summary>
+		public static string PastTheTutorial(int missionsBeaten = 5, int coins = 0, IroncladWar_GuideWidget.GuideName guide = IroncladWar_GuideWidget.GuideName.guide95FifthMissionAward, IW_Deck selectedDeck = null)
+		{
+			string save = NewSaveFolder();
+			IW_Profile profile = SavedProfile(save);
+			foreach (var mission in IW_CampaignTypes.Main.Missions.Take(missionsBeaten)) profile.Slot.UnlockCards(mission, CardUnlockEvent.BeatMission);
+			profile.Slot.guid = guide;
+			profile.Slot.totalCoin["coin"] = coins;
+			if (selectedDeck != null)
+			{
+				profile.Slot.SelectedDeck = profile.Slot.CreateDeck();
+				profile.Slot.UpdateDeck(profile.Slot.SelectedDeck.Value, selectedDeck);
+			}
+			profile.Save();
+			return save;
+		}
+
 		/// <summary>The profile a run left in saveFolder, read as the program's start reads it.</summary>
 		public static IW_Profile SavedProfile(string saveFolder)
 		{
