@@ -74,6 +74,11 @@ namespace IroncladWar
 			ThirdTutorial.CampaignSettings.StartingUnits[new Index2(4, 1)] = new IW_MissionType.StartingUnit(TeamChoice.RightTeam, StopOrGo.Stop, C.PropHeavyWreckage, Maybe.Nothing);
 			ThirdTutorial.CampaignSettings.StartingUnits[new Index2(7, 1)] = new IW_MissionType.StartingUnit(TeamChoice.RightTeam, StopOrGo.Stop, C.PropHeavyWreckage, Maybe.Nothing);
 			ThirdTutorial.CampaignSettings.OnMissionStart = IW_MissionTypesDelegates.ThirdTutorial_CampaignSettings_OnMissionStart;
+			// The armed ironclad whose range the guide shows: it walks into the stopped ironclad's fire.
+			ThirdTutorial.CampaignSettings.StartingUnits[new Index2(8, 2)] = new IW_MissionType.StartingUnit(TeamChoice.RightTeam, StopOrGo.Go, C.LightChassis, C.Revolver);
+			ThirdTutorial.CampaignSettings.NormalVictoryPointGoal = 1;
+			// The guide has the chassis deployed and armed while the battle stands still.
+			ThirdTutorial.CampaignSettings.StartingAP = 4;
 			foreach (IW_MissionType tutorial in new[] { SecondTutorial, ThirdTutorial })
 			{
 				tutorial.Tutorial.Value.DetectFailure = IW_MissionType.DetectFailure_NoVictoryInHandOrOnField;

@@ -265,15 +265,14 @@ namespace IroncladWar
 									}
 								}
 								// These two ranges rely on the declaration order of GuideName.
-								// Guide22HowToPass and Guide28SelectCarbineMusket also match the
-								// switch above, so a click in those steps can call OnHandCardClick
-								// twice.
+								// Guide22HowToPass is left out of the second, as the switch above
+								// handles it (a second call would deselect the card).
 								if(creator.GuideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide14SelectManenverTarget && 
 								   creator.GuideWidget.CurrentGuide <= IroncladWar_GuideWidget.GuideName.Guide16PraiseManeuverSuccessAndWait)
 								{
 									OnHandCardClick(colsure);
 								}
-								if(creator.GuideWidget.CurrentGuide >= IroncladWar_GuideWidget.GuideName.Guide22HowToPass && 
+								if(creator.GuideWidget.CurrentGuide > IroncladWar_GuideWidget.GuideName.Guide22HowToPass && 
 								   creator.GuideWidget.CurrentGuide <= IroncladWar_GuideWidget.GuideName.Guide28SelectCarbineMusket)
 								{
 									OnHandCardClick(colsure);

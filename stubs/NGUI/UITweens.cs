@@ -9,7 +9,7 @@ public abstract class UITweener : MonoBehaviour
 	float mFactor;
 	bool mPlaying;
 
-	public void PlayForward() => mPlaying = true;
+	public void PlayForward() { mPlaying = true; enabled = true; }
 	public void ResetToBeginning() { mFactor = 0f; OnUpdate(0f); }
 	protected abstract void OnUpdate(float factor);
 

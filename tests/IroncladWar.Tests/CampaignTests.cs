@@ -44,19 +44,16 @@ namespace IroncladWar.Tests
 		}
 
 		/// <summary>
-		/// From the start to the map, then the next mission (Savannah, unbeaten; its opponent
-		/// leaves the field open) played by deploying an ironclad and an infantry card from the
-		/// hand on the left column every three seconds until the victory points are in.
+		/// A new player's first mission (the first tutorial) played from the start through the
+		/// guide's steps to its win: deploy the chassis in row 2, maneuver it into row 3, repair it
+		/// once the riflemen there have hit it, and let it cross.
 		/// </summary>
-		static string[] ToSavannahWon()
+		static string[] ToFirstTutorialWon()
 		{
-			var commands = TestGame.ToLobby.Concat(new[] { "tap MapIconPivot5/UI_MapIconButton(Clone)", "wait 2", "tap _startMissionButton", "wait 3", "tap MissionStoryBack", "wait 2" }).ToList();
-			for (int i = 0; i < 36; i++)
-			{
-				commands.AddRange(new[] { "tap _chassis", "touch 208 " + (145 + i % 4 * 99), "wait 3", "tap _infantry", "touch 208 " + (145 + (i + 2) % 4 * 99), "wait 3" });
-			}
-			commands.Add("wait 10");
-			return commands.ToArray();
+			return TestGame.ToLobby.Concat(new[] { "tap GuideBg", "wait 1", "tap GuideWidget/UI_MapIconButton(Clone)", "wait 2", "tap _startMissionButton", "wait 3", "tap MissionStoryBack", "wait 5",
+				"tap GuideWidget/UI_Card(Clone)", "wait 1", "touch 300 240", "wait 4", "tap GuideBg", "wait 15",
+				"tap GuideWidget/UI_Card(Clone)", "wait 1", "touch 424 244.5", "wait 1", "touch 300 145", "wait 2", "tap GuideBg", "wait 13",
+				"tap GuideBg", "wait 2", "tap GuideWidget/UI_Card(Clone)", "wait 1", "touch 640 145.5", "wait 2", "tap GuideBg", "wait 40" }).ToArray();
 		}
 
 		[Fact]
@@ -102,33 +99,34 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void AWonBattleShowsTheResultAndItsCoinsGoToTheProfile()
 		{
-			string save = PastTheTutorial();
-			string result = TestGame.Play(save, ToSavannahWon().Append("show").ToArray());
-			Assert.Contains("leftTeamInfo/victoryPointsTracker/victoryPoints \"8/8\"", result);
+			string save = TestGame.NewSaveFolder();
+			string result = TestGame.Play(save, ToFirstTutorialWon().Append("show").ToArray());
+			Assert.Contains("leftTeamInfo/victoryPointsTracker/victoryPoints \"1/1\"", result);
 			Assert.Contains("missionSummaryWidget/awardTimes \"第1/3次过关\"", result);
 			Assert.Contains("missionSummaryWidget/_coinNoLabel \"+30\"", result);
+			Assert.Contains("missionSummaryWidget/_extraNoLabel \"+10\"", result);
 			Assert.Contains("missionSummaryWidget/continueButton [tap]", result);
 			var slot = TestGame.SavedProfile(save).Slot;
-			Assert.Equal(30, slot.totalCoin["coin"]);
-			Assert.Equal(1, slot.MissionAndGetAwardTimes[IW_MissionTypes.SavannahGA]);
+			Assert.Equal(40, slot.totalCoin["coin"]);
+			Assert.Equal(1, slot.MissionAndGetAwardTimes[IW_MissionTypes.SecondTutorial]);
 		}
 
 		[Fact]
 		public void AfterContinueTheUnlockedCardsAreShownAndSavedAndTheNextMissionAppears()
 		{
-			string save = PastTheTutorial();
-			var commands = ToSavannahWon().Concat(new[] { "tap continueButton", "wait 5", "show", Next })
-				.Concat(Enumerable.Repeat("tap Pivot1/UI_FlashyCard(Clone)/_pivot/UI_Card(Clone)", 4)).Concat(new[] { "wait 4", "show" });
+			string save = TestGame.NewSaveFolder();
+			var commands = ToFirstTutorialWon().Concat(new[] { "tap continueButton", "wait 5", "show", Next })
+				.Concat(new[] { 1, 1, 1, 1, 2, 2, 3, 3 }.Select(pivot => "tap Pivot" + pivot + "/UI_FlashyCard(Clone)/_pivot/UI_Card(Clone)")).Concat(new[] { "wait 4", "show" });
 			string[] screens = Screens(TestGame.Play(save, commands.ToArray()));
 			string page = screens[0], map = screens[1];
 			Assert.Contains("UnlockPageWidget/Title \"恭喜您过关了!\"", page);
-			Assert.Equal(4, Regex.Matches(page, "UnlockPageWidget/Pivot1/UI_FlashyCard\\(Clone\\)/_pivot/UI_Card\\(Clone\\)/_chassis/name(#\\d)? \"Armor Chassis\"").Count);
-			Assert.DoesNotContain("MapIconPivot6/", page);
+			Assert.Equal(4, Regex.Matches(page, "UnlockPageWidget/Pivot1/UI_FlashyCard\\(Clone\\)/_pivot/UI_Card\\(Clone\\)/_chassis/name(#\\d)? \"Prototype Chassis\"").Count);
+			Assert.DoesNotContain("MapIconPivot1/", page);
 			Assert.DoesNotContain("UnlockPageWidget", map);
-			Assert.Contains("MapIconPivot6/UI_MapIconButton(Clone) [tap]", map);
+			Assert.Contains("MapIconPivot1/UI_MapIconButton(Clone) [tap]", map);
 			var slot = TestGame.SavedProfile(save).Slot;
-			Assert.True(IW_MissionTypes.SavannahGA.MissionIsBeaten(slot));
-			Assert.Equal(4, slot.UnlockInfo[IW_CardTypes.ArmorChassis]);
+			Assert.True(IW_MissionTypes.SecondTutorial.MissionIsBeaten(slot));
+			Assert.Equal(4, slot.UnlockInfo[IW_CardTypes.PrototypeChassis]);
 		}
 	}
 }

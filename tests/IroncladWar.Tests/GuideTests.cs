@@ -28,6 +28,29 @@ namespace IroncladWar.Tests
 			Assert.Contains("_missionName \"Third Tutorial\"", next);
 		}
 
+		/// <summary>
+		/// The second tutorial through the guide's steps to its win (the first is played so in
+		/// CampaignTests): deploy a chassis in row 2 and arm it, stop it at column 2 before the
+		/// enemy ironclad, send it on once that one is destroyed.
+		/// </summary>
+		[Fact]
+		public void TheSecondTutorialIsPlayedThroughTheGuideToItsWin()
+		{
+			string save = TestGame.NewSaveFolder();
+			// As the program saves it once the first tutorial is won and its gift closed.
+			IW_Profile profile = TestGame.SavedProfile(save);
+			profile.Slot.UnlockCards(IW_MissionTypes.SecondTutorial, CardUnlockEvent.BeatMission);
+			profile.Slot.guid = IroncladWar_GuideWidget.GuideName.Guide19FirstMissionAward;
+			profile.Save();
+			string result = TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "tap GuideWidget/UI_MapIconButton(Clone)", "wait 2", "tap _startMissionButton", "wait 3", "tap MissionStoryBack", "wait 5",
+				"tap countdownButton", "wait 1", "tap CardParent/UI_Card(Clone)", "wait 1", "touch 208 244.5", "wait 4", "tap GuideWidget/UI_Card(Clone)", "wait 1", "touch 208 244.5", "wait 2",
+				"tap GuideBg", "wait 2", "tap GuideBg", "wait 20", "touch 424 244.5", "wait 2", "tap GuideBg", "wait 35", "touch 424 244.5", "wait 2",
+				"tap GuideBg", "wait 2", "tap GuideBg", "wait 60", "show" }).ToArray());
+			Assert.Contains("leftTeamInfo/victoryPointsTracker/victoryPoints \"1/1\"", result);
+			Assert.Contains("missionSummaryWidget/continueButton [tap]", result);
+			Assert.True(IW_MissionTypes.ThirdTutorial.MissionIsBeaten(TestGame.SavedProfile(save).Slot));
+		}
+
 		[Fact]
 		public void SoundOffInThePauseMenuIsSavedAndReadBackAtTheNextStart()
 		{
