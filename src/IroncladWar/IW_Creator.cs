@@ -105,6 +105,9 @@ namespace IroncladWar
 			none.SetActive(false);
 			none.transform.SetParent(GlobalConfig.transform, false);
 			GlobalConfig.ResourceSet[IroncladWar_GlobalConfig.ResourceKey.None] = none.transform;
+			// The flag trap's front sprite holds the sprite drawn one step above it.
+			IroncladWar_TrapFlag flag = GlobalConfig.GetResourceSetValue<Transform>(IroncladWar_GlobalConfig.ResourcePath.Trap, IroncladWar_GlobalConfig.ResourceKey.Trap_Flag).GetComponent<IroncladWar_TrapFlag>();
+			Placeholders<SpriteRenderer>(PrefabValue<SpriteRenderer>(flag, "frontSpriteRenderer"), "Sprite", 1);
 		}
 
 		public void InstantiateMissionPreview()
@@ -193,13 +196,17 @@ namespace IroncladWar
 			SetPrefabValue(lobby, "GetAwardTimes", Placeholders<UILabel>(lobby, "GetAwardTimes", 1));
 			// The mission detail, shown once a mission is picked, holds the start button and the
 			// reasons it cannot start.
-			Transform startOrCannot = prefab.transform.Find("_startOrCannot");
-			prefab.transform.Find("_missionDetail").SetParent(prefab.transform.Find("_missionDetailPanel"), false);
-			startOrCannot.SetParent(prefab.transform.Find("_missionDetail"), false);
+			Transform startOrCannot = prefab.transform.Find("_startOrCannot"), missionDetail = prefab.transform.Find("_missionDetail");
+			missionDetail.SetParent(prefab.transform.Find("_missionDetailPanel"), false);
+			startOrCannot.SetParent(missionDetail, false);
 			prefab.transform.Find("_reason1").SetParent(startOrCannot, false);
 			prefab.transform.Find("_reason2").SetParent(startOrCannot, false);
 			prefab.transform.Find("_startMissionButton").SetParent(lobby._startMission.transform, false);
 			lobby._startMission.transform.SetParent(startOrCannot, false);
+			// The deck button, in its place on the map, holds the deck preview that opens the deck list.
+			Transform deckButton = PrefabValue<Transform>(lobby, "_deckButton");
+			deckButton.SetParent(PrefabValue<Transform>(lobby, "_deckToUse"), false);
+			PrefabValue<GameObject>(lobby, "_deckPreview").transform.SetParent(deckButton, false);
 			// The map's name as the prefab shows it before a campaign is chosen.
 			prefab.transform.Find("_campaignName").GetComponent<UILabel>().text = GlobalConfig.Campaigns[0].CampaignName;
 			// The unlock page's five fading labels, and a pivot a card type it shows (from index 1).
@@ -252,6 +259,8 @@ namespace IroncladWar
 			PrefabValue<GameObject>(list, "_createButton").transform.SetParent(Placeholders<Transform>(PrefabValue<Transform>(list, "_leftPaper"), "CreateButtonFrame", 1)[0], false);
 			IroncladWar_DeckBehaviour tile = GlobalConfig.GetResourceSetValue<Transform>(IroncladWar_GlobalConfig.ResourcePath.UI, IroncladWar_GlobalConfig.ResourceKey.UI_Deck).GetComponent<IroncladWar_DeckBehaviour>();
 			tile.FramePivots = Placeholders<Transform>(tile, "FramePivot", 1);
+			// The reason a deck is invalid shows with its invalid message.
+			tile.Message.transform.SetParent(tile.DeckInvalidMessage.transform, false);
 			Placeholders<Transform>(tile.FramePivots[0], "Frame", 1);
 			DeckListWidget = Create<IroncladWar_DeckListWidget>(prefab);
 			DeckListWidget.A();

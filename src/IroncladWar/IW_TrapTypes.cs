@@ -310,9 +310,8 @@ namespace IroncladWar {
                     // 变为中性
                     if(trap.State.HasValue && trap.State.Value.Team.HasValue) {
                         // Going from owned to neutral reuses the capture build with the extra
-                        // false flag. Here nextState.Value.Team has no value, so reading .Value
-                        // inside this call would depend on how Maybe handles an empty value.
-                        IW_MortarAnimation.BuildCapture1(trap.Square, nextState.Value.Team.Value, trap.trapMortar, false);
+                        // false flag, passing the team that owned it.
+                        IW_MortarAnimation.BuildCapture1(trap.Square, trap.State.Value.Team.Value, trap.trapMortar, false);
                     } else {
                         // 初始化在中性
                         int Z20 = IW_SquareOrder.GetOrder(7, trap.Square);

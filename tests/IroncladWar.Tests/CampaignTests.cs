@@ -64,6 +64,8 @@ namespace IroncladWar.Tests
 			Assert.Contains("_campaignName \"Campaign 2\"", parts[0]);
 			Assert.Contains("MapIconPivot8/UI_MapIconButton(Clone) [tap]", parts[0]);
 			Assert.DoesNotContain("MapIconPivot7/", parts[0]);
+			// No mission is picked yet: no start button.
+			Assert.DoesNotContain("_startMissionButton", parts[0]);
 			// Its button brings the first campaign's eight missions back.
 			Assert.Contains("_campaignName \"Campaign 1\"", parts[1]);
 			Assert.Equal(8, parts[1].Split("/UI_MapIconButton(Clone) [tap]").Length - 1);

@@ -50,11 +50,20 @@ namespace IroncladWar.Tests
 		[Fact]
 		public void RenameDuplicateAndDeleteThenExitClearsAnInvalidSelection()
 		{
-			string save = TestGame.PastTheTutorial(selectedDeck: new IW_Deck { Name = "Old", Cards = { IW_CardTypes.PrototypeChassis } });
-			string screens = TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "tap DeckListButton", "wait 2", "tap RenameButton", "type Iron Fist", "wait 1", "tap DuplicateButton", "wait 1", "show", "tap UI_Deck(Clone)/DeleteButton", "wait 1", "tap _exitButton", "wait 2" }).ToArray());
-			Assert.Contains("DeckName [tap] \"Iron Fist (Copy)\"", screens);
+			// A valid deck, listed after the invalid one that is selected.
+			var valid = new[] { IW_CardTypes.PrototypeChassis, IW_CardTypes.LightChassis, IW_CardTypes.Revolver, IW_CardTypes.RifledMusket, IW_CardTypes.Scout }.SelectMany(card => Enumerable.Repeat(card, 4));
+			string save = TestGame.PastTheTutorial(selectedDeck: new IW_Deck { Name = "Valid", Cards = valid.ToList() });
+			IW_Profile withOld = TestGame.SavedProfile(save);
+			withOld.Slot.SelectedDeck = withOld.Slot.CreateDeck();
+			withOld.Slot.UpdateDeck(withOld.Slot.SelectedDeck.Value, new IW_Deck { Name = "Old", Cards = { IW_CardTypes.PrototypeChassis } });
+			withOld.Save();
+			string[] screens = TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "tap DeckListButton", "wait 2", "tap RenameButton", "type Iron Fist", "wait 1", "tap DuplicateButton", "wait 1", "show", "next", "tap UI_Deck(Clone)/DeleteButton", "wait 1", "show", "tap _exitButton", "wait 2" }).ToArray()).Split("unknown command: next");
+			Assert.Contains("DeckName [tap] \"Iron Fist (Copy)\"", screens[0]);
+			// The list is rebuilt on its tiles: the valid deck's tile, which showed an invalid deck, shows no reason.
+			Assert.Contains("DeckName#2 [tap] \"Valid\"", screens[1]);
+			Assert.Single(Regex.Matches(screens[1], "/Message(#\\d)? \""));
 			IW_Profile profile = TestGame.SavedProfile(save);
-			Assert.Equal("Iron Fist", profile.Slot.GetDecks().Single().Item2.Name);
+			Assert.Equal(new[] { "Iron Fist", "Valid" }, profile.Slot.GetDecks().Select(deck => deck.Item2.Name).OrderBy(name => name));
 			Assert.False(profile.Slot.SelectedDeck.HasValue);
 		}
 

@@ -52,6 +52,31 @@ namespace IroncladWar.Tests
 		}
 
 		[Fact]
+		public void TheThirdTutorialsHighlightedDeckButtonOpensTheDeckList()
+		{
+			// As the program saves it once the second tutorial is won.
+			string save = TestGame.PastTheTutorial(missionsBeaten: 2, guide: IroncladWar_GuideWidget.GuideName.Guide37FinalHint);
+			string screen = TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "tap NewGamerGiftWidget/exitButton", "wait 2", "tap GuideWidget/UI_MapIconButton(Clone)", "wait 2",
+				"tap GuideWidget/_deckButton/_deckPreview", "wait 2", "show" }).ToArray());
+			Assert.Contains("DeckListWidget/_exitButton [tap]", screen);
+			Assert.Contains("GuideWidget/CreateButtonFrame0/_createButton [tap]", screen);
+		}
+
+		[Fact]
+		public void PickingTheFourthTutorialDescribesItsFlagAndGoesOnToTheRecommendedDeck()
+		{
+			// As the program saves it once the third tutorial is won with the deck the guide builds.
+			var deck = new[] { IW_CardTypes.PrototypeChassis, IW_CardTypes.LightChassis, IW_CardTypes.Revolver, IW_CardTypes.RifledMusket }.SelectMany(card => Enumerable.Repeat(card, 4))
+				.Concat(new[] { IW_CardTypes.Repair, IW_CardTypes.Repair, IW_CardTypes.Maneuver, IW_CardTypes.Maneuver });
+			string save = TestGame.PastTheTutorial(missionsBeaten: 3, guide: IroncladWar_GuideWidget.GuideName.Guide66ThirdMissionComplete, selectedDeck: new IW_Deck { Name = "Guided", Cards = deck.ToList() });
+			string[] screens = TestGame.Play(save, TestGame.ToLobby.Concat(new[] { "tap NewGamerGiftWidget/exitButton", "wait 2", "tap GuideWidget/UI_MapIconButton(Clone)", "wait 2",
+				"show", "next", "tap GuideWidget/GuideBg", "wait 2", "show" }).ToArray()).Split("unknown command: next");
+			Assert.Contains("_missionName \"Swamp\"", screens[0]);
+			Assert.Contains("GuideWidget/GuideBg [tap]", screens[0]);
+			Assert.Contains("GuideWidget/RecommendButton [tap]", screens[1]);
+		}
+
+		[Fact]
 		public void SoundOffInThePauseMenuIsSavedAndReadBackAtTheNextStart()
 		{
 			string save = TestGame.NewSaveFolder();
