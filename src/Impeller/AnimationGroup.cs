@@ -20,7 +20,7 @@ namespace Impeller
         /// </summary>
         public AnimationGroup(AnimationGroupType<TArgs> type, TArgs callbackArgs)
         {
-            Events = new List<Event>(type.Events.Count);
+            Events = new List<Event>(type.Events);
             for (int i = 0; i < Events.Count; ++i)
             { Events[i] = Instantiate(Events[i]); }
             CallbackArgs = callbackArgs;
