@@ -54,10 +54,12 @@ namespace Impeller
                 return 0;
             if (repetition >= Settings.RunCount)
             {
-                // After the final run, hold on the frame where the last forward pass ends, or at 0
-                // otherwise. The small offset keeps time below EndTime, like the modulo path.
+                // After the final run, hold on the frame where that run ends: EndTime after a
+                // forward run, 0 after a reversed one. The small offset keeps time below EndTime,
+                // like the modulo path.
                 return Settings.Direction == AnimationDirection.Forward ||
-                       Settings.Direction == AnimationDirection.BackwardThenForward
+                       (Settings.Direction == AnimationDirection.ForwardThenBackward && ((Settings.RunCount - 1) & 1) == 0) ||
+                       (Settings.Direction == AnimationDirection.BackwardThenForward && ((Settings.RunCount - 1) & 1) == 1)
                            ? Settings.EndTime - 1e-5f
                            : 0;
             }
