@@ -92,7 +92,7 @@ namespace Impeller
 
             { new Conversion(PixFormat.RGBA, PixFormat.ARGB), (src,i,dest,j) => { 
                 Array.Reverse(src,i,4);
-                Array.Reverse(src,i,3);
+                Array.Reverse(src,i+1,3);
             }},
             { new Conversion(PixFormat.RGBA, PixFormat.BGRA), (src,i,dest,j) =>
                 Array.Reverse(src,i,3)
