@@ -86,31 +86,43 @@ namespace Impeller
         public bool Equals(Polygon3 other)
         {
             // Same array, or arrays with equal contents.
+            if(System.Object.ReferenceEquals(other, null)) {
+                return false;
+            }
             return (points == other.points) || Utility.ArrayContentsEqual(points, other.points);
         }
 
         public override bool Equals(object obj)
         {
-            // The cast throws InvalidCastException for objects of another type.
-            var polygon = (Polygon3)obj;
+            // Objects of another type give null here.
+            var polygon = obj as Polygon3;
             return !System.Object.ReferenceEquals(polygon, null) && Equals(polygon);
         }
 
         public override int GetHashCode()
         {
-            // Uses the reference-based hash, which does not match the content-based Equals.
-            return base.GetHashCode();
+            // Combines the hashes of the vertices, matching the content-based Equals.
+            unchecked {
+                int hash = 17;
+                foreach(var point in points) {
+                    hash = hash * 31 + point.GetHashCode();
+                }
+                return hash;
+            }
         }
 
         public static bool operator ==(Polygon3 left, Polygon3 right)
         {
-            // The left operand is dereferenced, so a null left side throws.
+            // A null left side equals only a null right side.
+            if(System.Object.ReferenceEquals(left, null)) {
+                return System.Object.ReferenceEquals(right, null);
+            }
             return left.Equals(right);
         }
 
         public static bool operator !=(Polygon3 left, Polygon3 right)
         {
-            return !left.Equals(right);
+            return !(left == right);
         }
     }
 }
