@@ -20,8 +20,8 @@ namespace Impeller
 
         public bool Equals(PushpinHandle other)
         {
-            // A null other throws NullReferenceException here, and the == operator passes null on.
-            return this.id == other.id;
+            // A null other compares unequal.
+            return !ReferenceEquals(other, null) && this.id == other.id;
         }
 
         public override bool Equals(object obj)
@@ -37,12 +37,12 @@ namespace Impeller
 
         public static bool operator ==(PushpinHandle left, PushpinHandle right)
         {
-            return left.Equals(right);
+            return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);
         }
 
         public static bool operator !=(PushpinHandle left, PushpinHandle right)
         {
-            return !left.Equals(right);
+            return !(left == right);
         }
     }
 }
