@@ -217,17 +217,17 @@ namespace IroncladWar
         }
 
         /// <summary>
-        /// Maps a logical position to a square index, clamped to 0..GridSquareCount on each axis.
-        /// The upper clamp is the count itself, not count - 1, so a point at or past the far edge
-        /// yields an index one beyond the last square. Example: with a square size of 10 and a grid
+        /// Maps a logical position to a square index, clamped to 0..GridSquareCount - 1 on each axis.
+        /// The upper clamp is count - 1, so a point at or past the far edge yields the last
+        /// square. Example: with a square size of 10 and a grid
         /// origin of 0, position (25, 7) gives (2, 0).
         /// </summary>
         public static Index2 GetGridIndexClosestTo(Vector2 position)
         {
             Vector2 beginningFactor = Vector2.Divide(position - IW_GameConstants.GridBounds.Position, IW_GameConstants.GridSquareSize);
             return new Index2(
-                    (int)Utility.Clamp(0, (float)IW_GameConstants.GridSquareCount.I, beginningFactor.X),
-                    (int)Utility.Clamp(0, (float)IW_GameConstants.GridSquareCount.J, beginningFactor.Y));
+                    (int)Utility.Clamp(0, (float)(IW_GameConstants.GridSquareCount.I - 1), beginningFactor.X),
+                    (int)Utility.Clamp(0, (float)(IW_GameConstants.GridSquareCount.J - 1), beginningFactor.Y));
         }
 
         /// <summary>
@@ -405,6 +405,10 @@ namespace IroncladWar
             {
                 var currentMarcher = thing.Marcher;
                 var currentMarcherComponent = currentMarcher.Marcher;
+                if (currentMarcherComponent == null)
+                {
+                    continue;
+                }
                 var currentMarcherTransform = currentMarcherComponent.transform;
 
                 if (Ishovered(currentMarcherTransform, mousePosition))
@@ -700,8 +704,8 @@ namespace IroncladWar
                         }
                         found = true;
                         // A release over a target confirms the current step: that step leaves the
-                        // queue and the target joins the output. Several overlapping targets could
-                        // each consume a step on the same release.
+                        // queue and the target joins the output. Only the first matching target
+                        // consumes a step on a release.
                         if (Input.GetMouseButtonUp(0))
                         {
                             if (IW_Creator.Instance().GlobalConfig.GuideMode)
@@ -756,6 +760,7 @@ namespace IroncladWar
                             // while any guide transitions run.
                             _selectionTargetInputQueue.Dequeue();
                             _selectionTargetOutputList.Add(target);
+                            break;
                         }
                     }
                     // A release above the lowest battlefield line that hit nothing valid shows a
