@@ -319,7 +319,7 @@ namespace IroncladWar {
 
       Maybe<IAnimatable<Sprite>> spotAnimation = new Maybe<IAnimatable<Sprite>>(null);
 
-      // On this branch spotAnimation stays null.
+      // On this branch spotAnimation is a clone of the base animation set to the light variant.
       if (primaryAdaptor != null) {
         var anim = primaryAdaptor.Animation as ZIAnim;
         if (anim == null || !anim.AllVariants.Contains(lightVariant)) {
@@ -328,6 +328,7 @@ namespace IroncladWar {
 
         var primaryAnim = anim.Clone();
         primaryAnim.Variant = lightVariant;
+        spotAnimation = Maybe.Just((IAnimatable<Sprite>)primaryAnim);
       } else {
         var primaryEquip = Animation.Get(spot);
 
