@@ -169,6 +169,11 @@ namespace IroncladWar
 				didEvenSomething = serverProxy.HandleNextMessage(HandleMessage);
 			}
 
+			if (postBattleReport.HasValue)
+			{
+				matchSummaryDisplayTimer += (float)elapsedSeconds;
+			}
+
 			// PostBattleScrollProgress turns positive only after the end-of-battle delay has
 			// passed. Action_MissionSummaryContinue sets fadeIntoLobby when a story follows, so
 			// the !fadeIntoLobby check makes this fire once rather than every frame.
