@@ -353,11 +353,13 @@ namespace IroncladWar
 			}
 
             // Death-spawned units are deployed after all events of the frame, so they never take
-            // part in the same frame's kill processing. DeployMarcher throws if the square is
-            // occupied.
+            // part in the same frame's kill processing. A spawn whose square is occupied or off the
+            // grid is skipped, since DeployMarcher throws there.
             foreach (Tuple<Index2, IW_CardType, IW_Player> t in unitsToSpawn)
             {
-                DeployMarcher(t.Item1, CreateMarcher(t.Item2, t.Item3, false), false, true, false);
+                if (IsGridLocationEmpty(t.Item1)) {
+                    DeployMarcher(t.Item1, CreateMarcher(t.Item2, t.Item3, false), false, true, false);
+                }
             }
 			
 			foreach (TrapToSpawn t in trapsToSpawn) {
