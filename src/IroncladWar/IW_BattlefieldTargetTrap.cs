@@ -57,14 +57,14 @@ namespace IroncladWar
         }
 
         /// <summary>
-        /// Mixes TrapType into the hash although Equals ignores it, so two traps that compare equal
-        /// can hash differently.
+        /// Hashes Location only, matching Equals, so two traps that compare equal
+        /// hash the same.
         /// </summary>
         public override int GetHashCode()
         {
             int hash = 17;
             hash = hash * 23 + this.Location.GetHashCode();
-            return hash * 23 + this.TrapType.GetHashCode();
+            return hash;
         }
     }
 }
