@@ -91,11 +91,11 @@ namespace IroncladWar {
 
         /// <summary>
         /// Identity is the handle alone, so two instances with the same handle are equal whatever
-        /// their type; a null argument throws.
+        /// their type; a null argument is never equal.
         /// </summary>
         public bool Equals(IW_CardInstance other)
         {
-            return CardHandle == other.CardHandle;
+            return !ReferenceEquals(other, null) && CardHandle == other.CardHandle;
         }
 
         public override bool Equals(object obj)
@@ -114,16 +114,16 @@ namespace IroncladWar {
         }
 
         /// <summary>
-        /// Calls Equals on left, so a null left operand throws.
+        /// Two nulls are equal; otherwise calls Equals on left.
         /// </summary>
         public static bool operator ==(IW_CardInstance left, IW_CardInstance right)
         {
-            return left.Equals(right);
+            return ReferenceEquals(left, null) ? ReferenceEquals(right, null) : left.Equals(right);
         }
 
         public static bool operator !=(IW_CardInstance left, IW_CardInstance right)
         {
-            return !left.Equals(right);
+            return !(left == right);
         }
     }
 }
