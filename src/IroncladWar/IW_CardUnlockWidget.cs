@@ -246,6 +246,9 @@ namespace IroncladWar
 			}
 			else
 			{ 
+				this.viewingUnlocks = false;
+				this.UnlockPageWidget.gameObject.SetActive(false);
+				this.Compose(this.currentLobbyMission);
 				this.onUnlocksComplete();
 			}
 		}
