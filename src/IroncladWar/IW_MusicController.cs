@@ -73,7 +73,9 @@ namespace IroncladWar
 				// Watch for the nonlooping music to finish.
 				if (onSongEnd.HasValue && !Song.IsPlaying) {
 					onSongEnd.Value();
-					onSongEnd = Impeller.Maybe.Nothing;
+					if (!IsLooping) {
+						onSongEnd = Impeller.Maybe.Nothing;
+					}
 				}
 			}
 
