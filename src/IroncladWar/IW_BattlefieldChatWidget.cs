@@ -8,7 +8,7 @@ namespace IroncladWar {
 		ChatTarget currentChatTarget;
 		readonly List<MessageTracker> activeMessageQueue = new List<MessageTracker>();
 		bool eatNextCharacter = false;
-		int lastMessageReceived;
+		int lastMessageReceived = -1;
 
 		private static readonly float ScrollSpeed = 100f;
 		private static readonly float MessageDuration = 5f;

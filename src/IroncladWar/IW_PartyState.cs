@@ -49,12 +49,15 @@ namespace IroncladWar
         }
 
         /// <summary>
-        /// Yields newest first; the id argument does not filter the result, so every stored message
-        /// is returned.
+        /// Yields newest first; only messages with an ID greater than the id argument are
+        /// returned.
         /// </summary>
         public IEnumerable<Message> GetMessagesSince(int id)
         {
             for (int i = messages.Count - 1; i >= 0; --i) {
+                if (messages[i].ID <= id) {
+                    yield break;
+                }
                 yield return messages[i];
             }
         }
