@@ -45,14 +45,15 @@ namespace IroncladWar
             if (optionalArtificialPlayerConfiguration.HasValue) {
                 var config = optionalArtificialPlayerConfiguration.Value;
                 ArtificialPlayerBrain = Maybe.Just(config.Create());
-                // This bonus is overwritten by the ResetAP call below, which assigns startingAP
-                // outright.
-                AvailableActionPoints += config.BonusStartingAP;
                 // Runs before startingAP is stored, and ResetDeck in puzzle mode may set
                 // startingAP itself and then be overwritten by the assignment that follows.
                 SetDeck(config.Deck);
             }
             this.startingAP = startingAP;
+            // The bonus is part of startingAP, since every ResetAP, the game's start included,
+            // assigns startingAP outright.
+            if (optionalArtificialPlayerConfiguration.HasValue)
+                this.startingAP += optionalArtificialPlayerConfiguration.Value.BonusStartingAP;
 
             this.ResetAP();
         }
