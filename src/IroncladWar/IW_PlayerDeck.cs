@@ -190,12 +190,12 @@ namespace IroncladWar
 				}
 				// Moves the first two manoeuvre cards to positions 5 and 6 so they aren't drawn
 				// early in the guide; a missing manoeuvre leaves its index at -1.
-				if (maneuver1 < 5) {
+				if (maneuver1 >= 0 && maneuver1 < 5 && this._deck.Count > 5) {
 					var tempcard = this._deck [maneuver1];
 					this._deck [maneuver1] = this._deck [5];
 					this._deck [5] = tempcard;
 				}
-				if (maneuver2 < 5) {
+				if (maneuver2 >= 0 && maneuver2 < 5 && this._deck.Count > 6) {
 					var tempcard = this._deck [maneuver2];
 					this._deck [maneuver2] = this._deck [6];
 					this._deck [6] = tempcard;
@@ -217,12 +217,12 @@ namespace IroncladWar
 						}
 					}
 				}
-				if (maneuver1 < 5) {
+				if (maneuver1 >= 0 && maneuver1 < 5 && this._deck.Count > 5) {
 					var tempcard = this._deck [maneuver1];
 					this._deck [maneuver1] = this._deck [5];
 					this._deck [5] = tempcard;
 				}
-				if (maneuver2 < 5) {
+				if (maneuver2 >= 0 && maneuver2 < 5 && this._deck.Count > 6) {
 					var tempcard = this._deck [maneuver2];
 					this._deck [maneuver2] = this._deck [6];
 					this._deck [6] = tempcard;

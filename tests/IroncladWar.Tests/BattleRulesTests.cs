@@ -88,5 +88,30 @@ namespace IroncladWar.Tests
 			Assert.Equal(new[] { target }, battlefield.GetAttackTargets(attacker));
 			Assert.Equal(new[] { attacker }, battlefield.GetAttackTargets(target));
 		}
+
+		[Fact]
+		public void GuidedReshuffleOfAShortDiscardPileDrawsTheGuidesCardFirst()
+		{
+			var battlefield = TestGame.NewBattlefield();
+			var guide = IW_Creator.Instance().GuideWidget;
+			var before = guide.CurrentGuide;
+			try
+			{
+				foreach (var (step, first) in new[] { (IroncladWar_GuideWidget.GuideName.Guide80StartGame4, IW_CardTypes.Scout), (IroncladWar_GuideWidget.GuideName.Guide89StartGame5, IW_CardTypes.InexperiencedRiflemen) })
+				{
+					guide.CurrentGuide = step;
+					var deck = new IW_PlayerDeck(battlefield, battlefield.Players[1]);
+					var cards = new[] { IW_CardTypes.Maneuver, IW_CardTypes.Scout, IW_CardTypes.InexperiencedRiflemen };
+					deck.AddCards(cards);
+					var drawn = Enumerable.Range(0, 4).Select(i => deck.Draw().Value).ToList();
+					Assert.True(drawn[0].IsEphemeral && drawn[0].Type == first);
+					Assert.Equal(cards.OrderBy(c => c.Name), drawn.Skip(1).Select(c => c.Type).OrderBy(c => c.Name));
+				}
+			}
+			finally
+			{
+				guide.CurrentGuide = before;
+			}
+		}
 	}
 }
