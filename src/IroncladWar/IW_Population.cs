@@ -73,9 +73,10 @@ namespace IroncladWar
 			this.SoundQueue.Where (evt => this.ElapsedGameTime >= evt.Time).ForEach (evt => evt.State.Play (default(Vector3)));
 			this.SoundQueue.RemoveAll (evt => this.ElapsedGameTime >= evt.Time);
 
-			// Callbacks that schedule new events add to this list while it is being iterated.
-			this.EventQueue.Where (evt => this.ElapsedGameTime >= evt.Time).ForEach (evt => evt.State ());
+			// Due events are taken out before they fire, so callbacks may schedule new events.
+			var dueEvents = this.EventQueue.Where (evt => this.ElapsedGameTime >= evt.Time).ToList ();
 			this.EventQueue.RemoveAll (evt => this.ElapsedGameTime >= evt.Time);
+			dueEvents.ForEach (evt => evt.State ());
 
 			// Finished updatables are dropped before the loop, so one that finishes during this
 			// update is still updated once more on the next tick.
