@@ -31,7 +31,7 @@ namespace IroncladWar
             _animator.Play ("Appear", 0, 0);
             _delayTime = _playDisappearTime;
 
-            // The handle is kept so OnDisable can pause this call when the marker returns to the
+            // The handle is kept so OnDisable can cancel this call when the marker returns to the
             // pool before the delay ends.
             _LTDescr = LeanTween.delayedCall (_delayTime, () => {
                 if(_autoDisappear)
@@ -44,7 +44,7 @@ namespace IroncladWar
         {
             // Runs on every disable; Awake has already set _animator, but OnEnable must have set
             // _LTDescr first.
-            _LTDescr.pause ();
+            LeanTween.cancel (_LTDescr.uniqueId);
             _animator.Play ("Disappear", 0, 0);
         }
         // just for reset the pool. called function name by Animator

@@ -7,7 +7,10 @@ public enum LeanTweenType { linear, easeInQuad, easeOutQuad, easeInOutQuad, ease
 
 public class LTDescr
 {
+	static int lastId;
 	public Action onComplete;
+	// Tells this tween from any other, so a cancel by id never reaches another tween.
+	public readonly int uniqueId = ++lastId;
 	readonly GameObject target;
 	readonly float time;
 	readonly Func<Action<float>> setup;
@@ -77,6 +80,7 @@ public static class LeanTween
 	static Vector3 With(Vector3 v, int axis, float value) { if (axis == 0) v.x = value; else v.y = value; return v; }
 	static LTDescr Tween(GameObject go, float time, Func<Action<float>> setup) => new LTDescr(go, time, setup);
 
+	public static void cancel(int uniqueId) => running.RemoveAll(d => d.uniqueId == uniqueId);
 	public static LTDescr delayedCall(float delayTime, Action callback) => new LTDescr(null, delayTime, null) { onComplete = callback };
 
 	public static LTDescr alpha(GameObject gameObject, float to, float time) => Tween(gameObject, time, () =>
