@@ -61,8 +61,8 @@ public class IroncladWar_DeckListWidget : MonoBehaviour
     }
 
 	/// <summary>
-	/// Polls the on-screen keyboard each frame; a cancelled keyboard still writes its text back as
-	/// the deck name.
+	/// Polls the on-screen keyboard each frame; only a keyboard that finishes without being
+	/// cancelled writes its text back as the deck name.
 	/// </summary>
 	private void Update()
 	{
@@ -72,10 +72,13 @@ public class IroncladWar_DeckListWidget : MonoBehaviour
 			{
 				// Relies on _deckBeingRenamed being set whenever _openKeyboard is, as the rename
 				// handler does both together.
-				var deck = IW_GameGlobal.CurrentProfile.Slot.GetDeck(_deckBeingRenamed.Value).Value;
-				deck.Name = _openKeyboard.Value.text;
-				IW_GameGlobal.CurrentProfile.Slot.UpdateDeck(_deckBeingRenamed.Value, deck);
-				IW_GameGlobal.CurrentProfile.Save();
+				if (!_openKeyboard.Value.wasCanceled)
+				{
+					var deck = IW_GameGlobal.CurrentProfile.Slot.GetDeck(_deckBeingRenamed.Value).Value;
+					deck.Name = _openKeyboard.Value.text;
+					IW_GameGlobal.CurrentProfile.Slot.UpdateDeck(_deckBeingRenamed.Value, deck);
+					IW_GameGlobal.CurrentProfile.Save();
+				}
 				
 				// Both are cleared before refreshing so the same finished keyboard is not applied
 				// twice.
@@ -208,8 +211,9 @@ public class IroncladWar_DeckListWidget : MonoBehaviour
 
                 case IroncladWar_GuideWidget.GuideName.Guide63ClickSaveDeck:
                     {
-                        // Uses _guideDeck, which RefreshDeckList leaves as the last deck it built;
-                        // with no decks it is never set.
+                        // Uses _guideDeck, which RefreshDeckList sets to the first (newest) deck it
+                        // built; with no decks it stays null.
+                        if (_guideDeck == null) break;
                         IroncladWar_DeckBehaviour deckBehaviour = _guideDeck._deckTrans.GetComponent<IroncladWar_DeckBehaviour>();
                         BasicModeFirstWidgetInTutorial.CreateNextGuide(deckBehaviour.FramePivots[0].GetChild(0));
                         BasicModeFirstWidgetInTutorial.RecoverBg();
@@ -322,11 +326,12 @@ public class IroncladWar_DeckListWidget : MonoBehaviour
 		// Returns every existing tile to the pool before rebuilding, so repeated refreshes never
 		// duplicate tiles.
 		Utility.DespawnChildren(IW_GameConstants._uiPersistPoolName, IW_Creator.Instance().DeckListWidget._grid.transform);
+		_guideDeck = null;
 		foreach (var x in decks)
 		{
 			var deckId = x.Item1;
 			var deck = x.Item2;
-            _guideDeck = deck;
+            if (_guideDeck == null) _guideDeck = deck;
             deck.BuildTileScene(false, delegate
 			{
 				if(_selectingSecondDeck)
