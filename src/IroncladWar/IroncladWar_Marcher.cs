@@ -370,11 +370,14 @@ public class IroncladWar_Marcher : MonoBehaviour
         Transform transToDespawn = _noClickHintTrans;
         // The closure holds its own copy of the transform, so a later hint that overwrites
         // _noClickHintTrans does not stop this one from being despawned after ShowTime.
-        // _noClickHintTrans itself is not cleared here, so DespawnNoClickHint may later act on a
-        // transform that is already back in the pool.
+        // _noClickHintTrans is cleared here when it still points at this hint.
         LeanTween.delayedCall(hint.ShowTime, () => {
             if (transToDespawn != null)
             {
+                if (_noClickHintTrans == transToDespawn)
+                {
+                    _noClickHintTrans = null;
+                }
                 Utility.Despawn(IW_GameConstants._uiPersistPoolName, transToDespawn);
                 transToDespawn = null;
             }
@@ -950,9 +953,8 @@ public class IroncladWar_Marcher : MonoBehaviour
                     float middleX = (pos.x + startPos.x) / 2f;
                     Vector3 middlePos = new Vector3(middleX, _globalConfig.JaegerwalkerDeployY, startPos.z);
                     this._armPivot.gameObject.SetActive(false);
-                    // The HUD locks are set only when a shadow exists, but the release callback
-                    // still writes all four pivots. A unit without a shadow gets its pivots set to
-                    // unset lock values of 0.
+                    // The HUD locks are set only when a shadow exists, and the release callback
+                    // writes the four pivots only in that case too.
                     if (ShadowSpriteRenderer != null)
                     {
                         _lockShadow = true;
@@ -973,10 +975,13 @@ public class IroncladWar_Marcher : MonoBehaviour
                             _lockStopGo = false;
                             _lockHealth = false;
                             _lockVictoryCoin = false;
-                            SetPositionY(_shadow, _lockShadowPositionY);
-                            SetPositionY(_stopGoPivot, _lockStopGoPositionY);
-                            SetPositionY(_healthPivot, _lockHealthPositionY);
-                            SetPositionY(_victoryCoinPivot, _vplockVictoryCoinPosisionY);
+                            if (ShadowSpriteRenderer != null)
+                            {
+                                SetPositionY(_shadow, _lockShadowPositionY);
+                                SetPositionY(_stopGoPivot, _lockStopGoPositionY);
+                                SetPositionY(_healthPivot, _lockHealthPositionY);
+                                SetPositionY(_victoryCoinPivot, _vplockVictoryCoinPosisionY);
+                            }
                         });
                     });
                     break;
@@ -1287,8 +1292,8 @@ public class IroncladWar_Marcher : MonoBehaviour
 
         // 'action' holds only the last assignment made above. When several mission checks match
         // the same square, the later check's hint wins and any guide-step callback is replaced.
-        // The caller's onCompleteFun is not passed on in this overload.
-        this.Move(duration, moveFlags, (Vector3)IW_Creator.Instance().BattlefieldWidget.GetRegionOfGridIndex(newSquare).center, action);
+        // The caller's onCompleteFun runs after it.
+        this.Move(duration, moveFlags, (Vector3)IW_Creator.Instance().BattlefieldWidget.GetRegionOfGridIndex(newSquare).center, action + onCompleteFun);
     }
 
     /// <summary>
@@ -1787,7 +1792,8 @@ public class IroncladWar_Marcher : MonoBehaviour
         DespawnSpriteRenderers(ref _victoryCoinSpriteRenderers);
         if (_stopGoSpriteRenderer)
         {
-            Destroy(_stopGoSpriteRenderer.gameObject);
+            Utility.Despawn(IW_GameConstants._uiPersistPoolName, _stopGoSpriteRenderer.transform);
+            _stopGoSpriteRenderer = null;
         }
 
         DespawnClickHint();
