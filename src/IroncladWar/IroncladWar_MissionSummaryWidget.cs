@@ -464,7 +464,7 @@ namespace IroncladWar
 					
 					    // Continue, hint, store and exit become active only after the loss text
 					    // has faded in.
-					    RegisterContinue(missionSummaryContinue, matchResult);
+					    RegisterContinue(null, matchResult);
 					    ShowHide(true);
 					
 				};
