@@ -371,7 +371,7 @@ namespace IroncladWar
                 this.unlockList.Clear();
                 for (int m = 0; m < count; m++)
                 {
-                    IW_CardType item = list[UnityEngine.Random.Range(0, list.Count - 1)];
+                    IW_CardType item = list[UnityEngine.Random.Range(0, list.Count)];
                     if (item.ShowSingleCardCounter)
                     {
                         unlockedCount[m] = 1;
