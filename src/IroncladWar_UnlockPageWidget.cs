@@ -43,8 +43,8 @@ public class IroncladWar_UnlockPageWidget : MonoBehaviour
         if (_labelsIndex < Labels.Length)
         {
             var tween = Labels[_labelsIndex].GetComponent<TweenAlpha>();
-            // EventDelegate.Add appends to the list, so every Init stacks one more callback on
-            // each label tween.
+            // EventDelegate.Add skips a callback that the list already holds, and this one reads
+            // only fields, so every Init finds it there and each label tween keeps one callback.
             EventDelegate.Add(tween.onFinished, () =>
                                                 {
                                                     // The index is already incremented here, so this
@@ -150,7 +150,7 @@ public class IroncladWar_UnlockPageWidget : MonoBehaviour
 
         IroncladWar.IW_CardType current = null;
         var unlocks = Settings.Unlocks;
-        int i1 = 0;
+        int i1 = -1;
         float height = 0;
         int depth = 0;
         _flashyCardWidgets.Clear();
@@ -237,7 +237,7 @@ public class IroncladWar_UnlockPageWidget : MonoBehaviour
                                                                                                                   };
 
         LeanTween.scale(cardGo, cardUnlockWidget.cardScale, cardTweenTime).setEase(cardTweenType);
-        // A second click on the same card would count again and could make the page end early.
+        // Each card counts once: its widget drops its click handler after the first click.
         _unlockCount--;
 
         if (_unlockCount == 0)

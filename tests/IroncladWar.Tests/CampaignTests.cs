@@ -118,11 +118,11 @@ namespace IroncladWar.Tests
 		{
 			string save = TestGame.NewSaveFolder();
 			var commands = ToFirstTutorialWon().Concat(new[] { "tap continueButton", "wait 5", "show", Next })
-				.Concat(new[] { 1, 1, 1, 1, 2, 2, 3, 3 }.Select(pivot => "tap Pivot" + pivot + "/UI_FlashyCard(Clone)/_pivot/UI_Card(Clone)")).Concat(new[] { "wait 4", "show" });
+				.Concat(new[] { 0, 0, 0, 0, 1, 1, 2, 2 }.Select(pivot => "tap Pivot" + pivot + "/UI_FlashyCard(Clone)/_pivot/UI_Card(Clone)")).Concat(new[] { "wait 4", "show" });
 			string[] screens = Screens(TestGame.Play(save, commands.ToArray()));
 			string page = screens[0], map = screens[1];
 			Assert.Contains("UnlockPageWidget/Title \"恭喜您过关了!\"", page);
-			Assert.Equal(4, Regex.Matches(page, "UnlockPageWidget/Pivot1/UI_FlashyCard\\(Clone\\)/_pivot/UI_Card\\(Clone\\)/_chassis/name(#\\d)? \"Prototype Chassis\"").Count);
+			Assert.Equal(4, Regex.Matches(page, "UnlockPageWidget/Pivot0/UI_FlashyCard\\(Clone\\)/_pivot/UI_Card\\(Clone\\)/_chassis/name(#\\d)? \"Prototype Chassis\"").Count);
 			Assert.DoesNotContain("MapIconPivot1/", page);
 			Assert.DoesNotContain("UnlockPageWidget", map);
 			Assert.Contains("MapIconPivot1/UI_MapIconButton(Clone) [tap]", map);
