@@ -134,7 +134,7 @@ namespace IroncladWar
                             BattlefieldLayer.TrapsAboveUnits,
                     };
 
-        public void A()
+        public void Setup()
         {
             gameObject.SetActive(false);
         }

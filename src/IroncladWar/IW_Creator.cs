@@ -131,7 +131,7 @@ namespace IroncladWar
 			IroncladWar_CardWidget card = GlobalConfig.GetResourceSetValue<Transform>(IroncladWar_GlobalConfig.ResourcePath.UI, IroncladWar_GlobalConfig.ResourceKey.UI_Card).GetComponent<IroncladWar_CardWidget>();
 			card._uiHandLabel.transform.SetParent(card._uiHand.transform, false);
 			PlayerUIWidget = Create<IroncladWar_PlayerUIWidget>(ui.gameObject);
-			PlayerUIWidget.A();
+			PlayerUIWidget.Setup();
 		}
 
 		public void InstantiateRecommendDeckWidget()
@@ -143,7 +143,7 @@ namespace IroncladWar
 		public void InstantiateUnlockedCardsWidget()
 		{
 			UnlockedCardsWidget = Create<IroncladWar_UnlockedCardsWidget>(IroncladWar_GlobalConfig.ResourceKey.UnlockedCardsWidget);
-			UnlockedCardsWidget.A();
+			UnlockedCardsWidget.Setup();
 		}
 
 		public void InstantiateGuideWidget()
@@ -166,7 +166,7 @@ namespace IroncladWar
 			prefab.Find("_buttonSure/Label");
 			prefab.Find("_buttonSure/Sprite");
 			Dialog = Create<IroncladWar_Dialog>(prefab.gameObject);
-			Dialog.A();
+			Dialog.Setup();
 		}
 
 		public void InstantiateRechargeDialog()
@@ -245,7 +245,7 @@ namespace IroncladWar
 			editor.FramePivots = Placeholders<UISprite>(editor, "FramePivot", 2).Select(sprite => sprite.transform).ToArray();
 			PrefabValue<GameObject>(editor, "_saveDeckButton").transform.SetParent(Placeholders<Transform>(PrefabValue<Transform>(editor, "_bottomTrans"), "SaveButtonFrame", 1)[0], false);
 			DeckEditWidget = Create<IroncladWar_DeckEditWidget>(prefab);
-			DeckEditWidget.A();
+			DeckEditWidget.Setup();
 		}
 
 		public void InstantiateDeckListWidget()
@@ -263,7 +263,7 @@ namespace IroncladWar
 			tile.Message.transform.SetParent(tile.DeckInvalidMessage.transform, false);
 			Placeholders<Transform>(tile.FramePivots[0], "Frame", 1);
 			DeckListWidget = Create<IroncladWar_DeckListWidget>(prefab);
-			DeckListWidget.A();
+			DeckListWidget.Setup();
 		}
 
 		public void InstantiateRechargeWidget()
@@ -300,13 +300,13 @@ namespace IroncladWar
 			// The battle message's text and fade are on it, hidden with it when the fade ends.
 			BattlefieldWidget.battleMessageLabel.transform.SetParent(BattlefieldWidget.battleMessage.transform, false);
 			BattlefieldWidget.battleMessageTwnAlpha.transform.SetParent(BattlefieldWidget.battleMessage.transform, false);
-			BattlefieldWidget.A();
+			BattlefieldWidget.Setup();
 		}
 
 		public void InstantiateCardDetailWidget()
 		{
 			CardDetailWidget = Create<IroncladWar_DeckEditorPopup>(IroncladWar_GlobalConfig.ResourceKey.CardDetailWidget);
-			CardDetailWidget.A();
+			CardDetailWidget.Setup();
 		}
 
 		public void InstantiateGMPanel()
@@ -353,7 +353,7 @@ namespace IroncladWar
 			IW_CardQuantityWidget cardToComplete = GlobalConfig.GetResourceSetValue<Transform>(IroncladWar_GlobalConfig.ResourcePath.UI, IroncladWar_GlobalConfig.ResourceKey.UI_CardToComplete).GetComponent<IW_CardQuantityWidget>();
 			cardToComplete._eyelets = Placeholders<UISprite>(cardToComplete, "Eyelet", 4);
 			StoreWidget = Create<IroncladWar_StoreWidget>(prefab.gameObject);
-			StoreWidget.A();
+			StoreWidget.Setup();
 		}
 
 		public void InstantiateGiftWidget()

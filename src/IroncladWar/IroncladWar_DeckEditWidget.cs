@@ -166,7 +166,7 @@ namespace IroncladWar
         /// One-time setup. It caches the widget prefab and scroll view and then hides the screen
         /// until Init shows it.
         /// </summary>
-        public void A()
+        public void Setup()
         {
             _cardQuantityWidgetPrefab = IW_Creator.Instance().GlobalConfig.GetResourceSetValue<Transform>(
                 IroncladWar_GlobalConfig.ResourcePath.UI, IroncladWar_GlobalConfig.ResourceKey.UI_CardQuantity);

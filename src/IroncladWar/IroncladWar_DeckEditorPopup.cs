@@ -22,7 +22,7 @@ public class IroncladWar_DeckEditorPopup : MonoBehaviour
 	public UISprite _back;
 	public Transform _tableStartX;
 	
-	public void A()
+	public void Setup()
 	{		
 		gameObject.SetActive(false);
 	}

@@ -46,7 +46,7 @@ public class IroncladWar_DeckListWidget : MonoBehaviour
     public Transform[] FramePivots;
     private IroncladWar_LobbyWidget lobbyWidget;
 
-    public void A()
+    public void Setup()
     {
         // Centres a two-column grid inside the scroll view by shifting it by half the spare width;
         // e.g. a 1000 wide panel with 300 wide cells moves the grid 200 right.

@@ -55,7 +55,7 @@ namespace IroncladWar
 		/// the confirm button, whose callback is read from _action only when the hide tween
 		/// completes.
 		/// </summary>
-		public void A ()
+		public void Setup ()
 		{
 			_gameObject = gameObject;
 			_gameObject.SetActive (false);

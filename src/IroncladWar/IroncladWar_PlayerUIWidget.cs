@@ -150,7 +150,7 @@ namespace IroncladWar
         /// Captures the intro layout once, before the widget is hidden, so each Init can restore
         /// these positions and widths.
         /// </summary>
-        public void A()
+        public void Setup()
         {
             _storyMissionIntroTopOriginalPos = StoryMissionIntroTop.localPosition;
             _storyMissionIntroBottomOriginalPos = StoryMissionIntroBottom.localPosition;

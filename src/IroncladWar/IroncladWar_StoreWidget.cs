@@ -167,7 +167,7 @@ namespace IroncladWar
 
         private List<IW_CardType> exceptCards2 = new List<IW_CardType> { IW_CardTypes.SecondaryFlag, IW_CardTypes.Retreat };
 
-        public void A()
+        public void Setup()
         {
             this.gameObject.SetActive(false);
         }

@@ -16,7 +16,7 @@ namespace IroncladWar
 		/// <summary>
 		/// Must run before Add, because Transform is the spawn parent.
 		/// </summary>
-		public void A()
+		public void Setup()
 		{
 			Transform = transform;
 			gameObject.SetActive(false);
