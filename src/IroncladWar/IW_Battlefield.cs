@@ -1581,11 +1581,11 @@ namespace IroncladWar
 						bool isFriendly = !attacker.IsEnemyOf(potentialTarget);
 						bool isInfantry = (potentialTarget.MarcherAspect.MarcherStats.Suit == CardSuit.Infantry);
 
-						// HW 66: Determine whether we can hit this target, depending on:
-						//   (HW 67:) whether it is hostile or friendly
-						//   (HW 83) whether it is mobile or not
-						//   (HW 85) whether it is a bot or not
-						//   (HW 96) whether it is infantry or not
+						// Determine whether we can hit this target, depending on:
+						//   whether it is hostile or friendly
+						//   whether it is mobile or not
+						//   whether it is a bot or not
+						//   whether it is infantry or not
 						if (weapon.AttacksFriendsNotEnemies == isFriendly) {
 							if (!weapon.TargetsMobileUnitsOnly || !potentialTarget.MarcherAspect.Immobile) 
 							{
