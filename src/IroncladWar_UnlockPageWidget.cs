@@ -150,7 +150,7 @@ public class IroncladWar_UnlockPageWidget : MonoBehaviour
 
         IroncladWar.IW_CardType current = null;
         var unlocks = Settings.Unlocks;
-        int i1 = -1;
+        int pivotIndex = -1;
         float height = 0;
         int depth = 0;
         _flashyCardWidgets.Clear();
@@ -168,7 +168,7 @@ public class IroncladWar_UnlockPageWidget : MonoBehaviour
                 // reset extra height
                 height = 0;
                 // pivot between card unlock and card upgrade
-                i1++;
+                pivotIndex++;
                 current = unlock.Card;
             }
             // A per-loop copy captured by the click lambda.
@@ -176,7 +176,7 @@ public class IroncladWar_UnlockPageWidget : MonoBehaviour
 
             // Depth is raised again inside CreateFlashyCard, so every card gets its own rising
             // depth.
-            var widget = CreateFlashyCard(Pivots[i1], ref height, ref depth, _flashyCardWidgets);
+            var widget = CreateFlashyCard(Pivots[pivotIndex], ref height, ref depth, _flashyCardWidgets);
             var card = widget.transform;
             widget.Init(lambdaSafeCardAndID.Card, () => OnCardClick(card, lambdaSafeCardAndID.Num), depth);
             widget.gameObject.SetActive(false);

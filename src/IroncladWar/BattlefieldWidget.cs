@@ -143,8 +143,8 @@ namespace IroncladWar
         {
             // Throws if the mission is not in the main campaign list, because .Value is read
             // without a check; the level index is what gets reported to analytics.
-            var a = IW_CampaignTypes.Main.Missions.IndexOf(battlefield.Mission).Value;
-            Umeng.GA.StartLevel(a.ToString());
+            var missionIdx = IW_CampaignTypes.Main.Missions.IndexOf(battlefield.Mission).Value;
+            Umeng.GA.StartLevel(missionIdx.ToString());
 
             _guideWidget = IW_Creator.Instance().GuideWidget;
 

@@ -50,10 +50,10 @@ public class IroncladWar_DeckListWidget : MonoBehaviour
     {
         // Centres a two-column grid inside the scroll view by shifting it by half the spare width;
         // e.g. a 1000 wide panel with 300 wide cells moves the grid 200 right.
-        int aa = (int)((_scrollView.width - 2 * _grid.cellWidth) / 2f);
+        int halfSpareWidth = (int)((_scrollView.width - 2 * _grid.cellWidth) / 2f);
 
         Vector3 cachedPos = _grid.transform.localPosition;
-        cachedPos.x += aa;
+        cachedPos.x += halfSpareWidth;
         _grid.transform.localPosition = cachedPos;
 
         // The offset is added to the current position, so each further call shifts the grid again.
