@@ -69,17 +69,19 @@ namespace Impeller
     public class UnitySoundHandle : ISoundHandle
     {
         public readonly AudioClip AudioClip;
+        public readonly float BaseVolume;
 
-        public UnitySoundHandle(AudioClip audioClip)
+        public UnitySoundHandle(AudioClip audioClip, float baseVolume)
         {
             AudioClip = audioClip;
+            BaseVolume = baseVolume;
         }
 
         public void Play(Vector3 pos = default(Vector3))
         {
             // The position argument is not used; every sound plays through the shared source as a
             // one-shot.
-            IW_GameGlobal.SoundEffectSource.PlayOneShot(AudioClip);
+            IW_GameGlobal.SoundEffectSource.PlayOneShot(AudioClip, BaseVolume);
         }
     }
 }

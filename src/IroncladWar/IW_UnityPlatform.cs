@@ -77,7 +77,7 @@ namespace IroncladWar
         ///	included in cacheSounds.txt. See that file manually for more information.
         /// </remarks>
         /// <param name="path">The path of the sound to load.</param>
-        /// <param name="baseVolume">The "base" volume of this sound. See <see cref="SoundHandle.BaseVolume"/>.</param>
+        /// <param name="baseVolume">The "base" volume of this sound. See <see cref="UnitySoundHandle.BaseVolume"/>.</param>
         /// <returns>A sound handle for that sound.</returns>
         public ISoundHandle LoadSound(string path, float baseVolume = 1.0f)
         {
@@ -87,7 +87,7 @@ namespace IroncladWar
             {
                 // Resources.Load takes paths without an extension, so "sfx/hit.wav" becomes
                 // "sfx/hit"; a missing clip gives a null AudioClip rather than an exception.
-                return new UnitySoundHandle(Resources.Load<AudioClip>(Path.ChangeExtension(path, null)));
+                return new UnitySoundHandle(Resources.Load<AudioClip>(Path.ChangeExtension(path, null)), baseVolume);
             }
             catch (System.Exception)
             {
