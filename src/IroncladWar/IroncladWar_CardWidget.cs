@@ -83,8 +83,8 @@ namespace IroncladWar
 
         public void Init( IW_CardType cardType, CardSize cardSize, Int32 times = 0 )
         {
-            Reset( );
             _cardSize = cardSize;
+            Reset( );
             this.CardType = cardType;
             cardType.GetScene( cardSize, this );
             SetDepth( times );
@@ -92,8 +92,7 @@ namespace IroncladWar
 
         public void Init( IW_CardType cardType, CardSize cardSize, TeamChoice team, bool showUpgradeBar, bool isChainCard, bool swappedStorySprite,IroncladWar_HandOfCardsWidget handOfCardsWidget,IroncladWar_HandOfCardsWidget.CardSlot cardSlot, Int32 times = 0 )
         {
-            // Size is set before Reset so Reset and SetDetailActive see this call's size; the
-            // other Init overload sets it afterwards.
+            // Size is set before Reset so Reset and SetDetailActive see this call's size.
             this._cardSize = cardSize;
             this._handOfCardsWidget = handOfCardsWidget;
             Reset( );
