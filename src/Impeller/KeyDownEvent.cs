@@ -13,8 +13,9 @@ namespace Impeller
         /// <summary>
         /// Create a key down event
         /// </summary>
-        public KeyDownEvent()
+        public KeyDownEvent(Key key)
         {
+            Key = key;
         }
 
         /// <summary>
